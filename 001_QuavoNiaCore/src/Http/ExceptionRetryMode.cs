@@ -1,0 +1,14 @@
+namespace QuavoNia.Core.Http
+{
+    public enum ExceptionRetryMode
+    {
+        /// <summary>
+        /// RetryWithDelay is zero, so an unset mode means retry.
+        /// </summary>
+        RetryWithDelay,
+
+        Throw,
+
+        SilentReturn
+    }
+}

@@ -1,0 +1,32 @@
+using System.Threading;
+
+namespace QuavoNia.Core.RunAsync
+{
+    public static class CancellationTokenFunctions
+    {
+        private static CancellationToken _cancellationToken;
+        private static CancellationTokenSource _cancellationTokenSource;
+
+        public static CancellationToken GetCancellationToken()
+        {
+            if (_cancellationTokenSource == null || _cancellationToken.IsCancellationRequested)
+                CreateCancellationToken();
+
+            return _cancellationToken;
+        }
+
+        private static void CreateCancellationToken()
+        {
+            _cancellationTokenSource = new CancellationTokenSource();
+            _cancellationToken = _cancellationTokenSource.Token;
+        }
+
+        public static void Cancel()
+        {
+            if (_cancellationTokenSource?.IsCancellationRequested != true)
+            {
+                _cancellationTokenSource?.Cancel();
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Concurrent;
+using QuavoNia.Core.Logging;
+
+namespace QuavoNia.Core.RunAsync
+{
+	public static class ConcurrentProgressLogFunctions
+	{
+		/// <summary>
+		/// A bag does not keep insertion order, so entries may come back in any order.
+		/// </summary>
+		private static readonly ConcurrentBag<string> Log = new ConcurrentBag<string>();
+		
+		public static void LogConcurrentProgress(this string message)
+		{
+			Log.Add($"{DateTime.Now:yyyy-MM-dd HH:mm:ss}: {message}");
+		}
+
+		public static void InfoLogConcurrentProgress(this string message)
+		{
+			LoggingFunctions.LogInfo(message);
+			Log.Add($"{DateTime.Now:yyyy-MM-dd HH:mm:ss}: {message}");
+		}
+
+		public static void DebugLogConcurrentProgress(this string message)
+		{
+			LoggingFunctions.LogDebug(message);
+			Log.Add($"{DateTime.Now:yyyy-MM-dd HH:mm:ss}: {message}");
+		}
+
+		/// <summary>
+		/// Adds several separate entries, which can interleave with other threads' messages and
+		/// come out reordered.
+		/// </summary>
+		public static void ErrorLogConcurrentProgress(this Exception ex)
+		{
+
+			LoggingFunctions.LogException(ex);
+			Log.Add("");
+			Log.Add("=============");
+			Log.Add("*** Error ***");
+			Log.Add("=============");
+			Log.Add($"{DateTime.Now:yyyy-MM-dd HH:mm:ss}: {ex.GetExceptionMessages()}");
+			Log.Add("=============");
+
+			// Stack traces are logged only with a debugger attached.
+			if (System.Diagnostics.Debugger.IsAttached)
+			{
+				Log.Add("=============");
+				Log.Add(ex.StackTrace);
+				Log.Add("=============");
+			}
+
+			Log.Add("");
+		}
+
+		public static void FlushLog(Action<string> processLogEntry)
+		{
+			// Entries added during flushing are also drained; another consumer taking the last one
+			// makes the empty string get processed.
+			while (HasLogEntries())
+				processLogEntry(GetLogEntry());
+		}
+
+		public static bool HasLogEntries() => !Log.IsEmpty;
+
+		public static string GetLogEntry() => Log.TryTake(out var value) ? value : string.Empty;
+	}
+}

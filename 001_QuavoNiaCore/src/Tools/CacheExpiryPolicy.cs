@@ -1,0 +1,11 @@
+namespace QuavoNia.Core.Tools
+{
+    public enum CacheExpiryPolicy
+    {
+        /// <summary>
+        /// Sliding is zero, so an unset policy means sliding expiry.
+        /// </summary>
+        Sliding,
+        Absolute
+    }
+}

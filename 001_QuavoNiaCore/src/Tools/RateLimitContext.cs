@@ -1,0 +1,50 @@
+using System;
+using System.Threading;
+using QuavoNia.Core.Dates;
+
+namespace QuavoNia.Core.Tools
+{
+    public struct RateLimitContext
+    {
+        private int _executionCount;
+        private readonly int _maxExecutions;
+        private TimeSpan _lastThrottled;
+        private readonly TimeSpan _throttlePeriodSeconds;
+        private readonly TimeSpan _windowSizeSeconds;
+
+        private bool MaxExecutionsExceeded => _executionCount >= _maxExecutions;
+        private double SecondsSinceLastThrottle => (ClockFunctions.TimeOfDayUtc() - _lastThrottled).TotalSeconds;
+
+        public RateLimitContext(int maxExecutions, int windowSizeSeconds, int throttlePeriodSeconds)
+        {
+            _executionCount = 0;
+            _lastThrottled = TimeSpan.MinValue;
+            _maxExecutions = maxExecutions;
+            _windowSizeSeconds = TimeSpan.FromSeconds(windowSizeSeconds);
+            _throttlePeriodSeconds = TimeSpan.FromSeconds(throttlePeriodSeconds);
+        }
+
+        ///  <summary>
+        ///  Attempts to execute, throttles if needed and resets
+        /// </summary>
+        public RateLimitContext Execute()
+        {
+            if (_lastThrottled == TimeSpan.MinValue)
+                _lastThrottled = ClockFunctions.TimeOfDayUtc();
+
+            _executionCount += 1;
+
+            if (!MaxExecutionsExceeded)
+                return this;
+
+            var requireThrottle = SecondsSinceLastThrottle < _windowSizeSeconds.TotalSeconds;
+            if(requireThrottle)
+                TimeOutFunctions.WaitForTimeOut(_throttlePeriodSeconds, CancellationToken.None);
+
+            _executionCount = 0;
+            _lastThrottled = ClockFunctions.TimeOfDayUtc();
+
+            return this;
+        }
+    }
+}

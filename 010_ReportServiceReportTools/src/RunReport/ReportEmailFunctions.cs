@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+
+using CSharpFunctionalExtensions;
+using QuavoNia.Core.Callbacks;
+using QuavoNia.Core.Logging;
+using QuavoNia.Core.Strings;
+
+using ReportService.Api.Extensions;
+using ReportService.Api.Models;
+using ReportService.Api.RunReport;
+using ReportService.ReportTools.Extensions;
+
+namespace ReportService.ReportTools.RunReport
+{
+	public static class ReportEmailFunctions
+	{
+		public static Result<RunReportContext> EmailReport(RunReportContext context) =>
+			!context.ReportDescriptor.Email ? Result.Ok(context) : SendEmail(context);
+
+		private static Result<RunReportContext> SendEmail(RunReportContext context)
+		{
+			try
+			{
+				FileOutputFormat fileOutputFormat = context.ReportDescriptor.SaveToFileOutput.OutputFormat;
+				string tempFileName = Path.GetTempFileName();
+
+				var report = context.Report;
+				ReportSaveToFileFunctions.ExportReportToFile(report, tempFileName, fileOutputFormat);
+
+				EmailOutputDescriptor emailOutput = context.ReportDescriptor.EmailOutput;
+
+				EMailMessageFileAttachment emailMessageFileAttachment =
+					new()
+					{
+						AttachmentFileName = emailOutput.AttachmentFileName,
+						FileName = tempFileName,
+						OutputFormat = fileOutputFormat
+					};
+				emailOutput.SendEmail(new[] { emailMessageFileAttachment }, true);
+
+				context.ReportDescriptor.LogInfo($"Report {context.ReportDescriptor.Description} queued for email.");
+
+				RunReportCompletedObservable.Publish(
+					context.ReportDescriptor,
+					RunReportCompletedArgs.Success(RunReportActivity.Email, context.ReportDescriptor.RequestId));
+
+				return Result.Ok(context);
+			}
+			catch (Exception e)
+			{
+				e.LogException();
+				RunReportCompletedArgs args = RunReportCompletedArgs.Failed(RunReportActivity.Email, context.ReportDescriptor.RequestId);
+				args.ErrorMessage = e.GetExceptionMessages();
+				RunReportCompletedObservable.Publish(context.ReportDescriptor, args);
+
+				return Result.Fail<RunReportContext>(e.GetExceptionMessages());
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace ReportService.Telegram
+{
+    /// <summary>
+    /// Reports whether a single channel send succeeded or failed.
+    /// </summary>
+    public enum SendChannelNotificationOutcome
+    {
+        Success,
+        Failed
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using QuavoNia.Core.AppSettings;
+using QuavoNia.Core.DataAccess;
+using ReportService.Api.Extensions;
+using ReportService.Api.Models;
+using Telegram.Bot;
+using Telegram.Bot.Types;
+using Telegram.Bot.Types.Enums;
+
+namespace ReportService.Telegram
+{
+    public static class TelegramBotFunctions
+    {
+        /// <summary>
+        /// Created on first send and then reused, so the token read from the first descriptor's
+        /// slug serves every later descriptor, whatever its own token slug.
+        /// </summary>
+        private static TelegramBotClient _bot;
+        private static readonly Dictionary<int, DateTime> NotificationThrottle = new Dictionary<int, DateTime>();
+
+        public static void SendChannelNotification(this TelegramChannelMessageDescriptor descriptor, string message,
+            Action<SendChannelNotificationArgs> onCompleted = null
+        )
+        {
+            // Throttling runs before the bot is built or anything is sent, so a suppressed repeat
+            // reports nothing to onCompleted.
+            if (!MaySendMessage(descriptor, message)) return;
+            if (_bot == null)
+                _bot = new TelegramBotClient(
+                    KeyValueFunctions.GetKeyValueAsString(
+                        SystemOptionsKeyNames.TelegramBotApiToken(descriptor.BotApiTokenSlug)
+                    )
+                );
+
+            var task = _bot.SendTextMessageAsync(
+                chatId: KeyValueFunctions.GetKeyValueAsString(
+                    SystemOptionsKeyNames.TelegramChannelId(descriptor.ChannelIdSlug)
+                ),
+                text: message,
+                parseMode: descriptor.MessageTextType.GetParseMode()
+            );
+            // Blocks until the send ends. Wait throws an AggregateException when the task faults,
+            // so that exception propagates rather than reaching the Failed branch below.
+            task.Wait();
+
+            if (task.IsFaulted)
+            {
+                onCompleted?.Invoke(SendChannelNotificationArgsFunctions.Failed(descriptor, message, task.Exception));
+                return;
+            }
+
+            if (onCompleted == null) return;
+            onCompleted?.Invoke(SendChannelNotificationArgsFunctions.Success(descriptor, message));
+        }
+
+        private static ParseMode GetParseMode(this TelegramMessageTextType descriptorMessageTextType)
+        {
+            switch (descriptorMessageTextType)
+            {
+                case TelegramMessageTextType.PlainText:
+                    return ParseMode.Default;
+                case TelegramMessageTextType.Html:
+                    return ParseMode.Html;
+                case TelegramMessageTextType.MarkdownV2:
+                    return ParseMode.Markdown;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(descriptorMessageTextType), descriptorMessageTextType, null);
+            }
+        }
+
+        private static bool MaySendMessage(TelegramChannelMessageDescriptor descriptor,
+            string message
+        )
+        {
+            // Key is the string hash of channel slug, a dash and the text, so two different pairs
+            // that hash alike share one throttle entry. Entries are never removed.
+            var hashCode = (descriptor.ChannelIdSlug + "-" + message).GetHashCode();
+            if (!NotificationThrottle.ContainsKey(hashCode))
+            {
+                NotificationThrottle.Add(hashCode, DateTime.Now);
+                return true;
+            }
+
+            var duplicateNotificationThrottle =
+                AppSettingsFunctions.AppSettingAsInt("telegram-duplicate-notification-throttle-minutes");
+            var lastNotification = NotificationThrottle[hashCode];
+            // Strictly greater: with a setting of 5, a repeat after exactly 5 minutes is still
+            // suppressed. The timestamp only moves when a send is allowed.
+            var maySend = (DateTime.Now - lastNotification).TotalMinutes > duplicateNotificationThrottle;
+            if (maySend) NotificationThrottle[hashCode] = DateTime.Now;
+
+            return maySend;
+        }
+    }
+}
