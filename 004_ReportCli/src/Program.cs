@@ -54,7 +54,7 @@ namespace ReportCli
             },
             exception => { exception.LogException(); },
             () => { },
-            RadiusProgramMainFunctions.FinallyPause.Never);
+            RadiusProgramMainFunctions.FinallyPause.No);
         }
 
         private static void ImportSystemOptions(string[] args)

@@ -26,7 +26,7 @@ namespace ReportService
     {
         static void Main(string[] args)
         {
-            var validationResult = LicenseManager.ValidateLicenseFunctions.Validate("ReportService");
+            var validationResult = LicenseManager.LicenseManager.ValidateLicenseFunctions.Validate("ReportService");
 
             RadiusProgramMainFunctions.ProgramMain("report-designer",
                 () =>

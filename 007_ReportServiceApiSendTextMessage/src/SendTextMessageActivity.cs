@@ -7,6 +7,8 @@ namespace ReportService.Api.SendTextMessage
     {
         All = 0,
         Telegram = 1,
-        Email = 2
+        Email = 2,
+        Queue = 3,
+        None = 4
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QuavoNia.Core.AppSettings;
 using QuavoNia.Core.DataAccess;
+using QuavoNia.Core.Strings;
 using ReportService.Api.Extensions;
 using ReportService.Api.Models;
 using Telegram.Bot;
@@ -27,13 +28,13 @@ namespace ReportService.Telegram
             // reports nothing to onCompleted.
             if (!MaySendMessage(descriptor, message)) return;
             if (_bot == null)
-                _bot = new TelegramBotClient(
+                _bot = new TelegramBotClient(new TelegramBotClientOptions(
                     KeyValueFunctions.GetKeyValueAsString(
                         SystemOptionsKeyNames.TelegramBotApiToken(descriptor.BotApiTokenSlug)
-                    )
-                );
+                    ), AppSettingsFunctions.AppSetting("telegram-bot-api-base-address").DefaultIfNull(null)
+                ));
 
-            var task = _bot.SendTextMessageAsync(
+            var task = _bot.SendMessage(
                 chatId: KeyValueFunctions.GetKeyValueAsString(
                     SystemOptionsKeyNames.TelegramChannelId(descriptor.ChannelIdSlug)
                 ),
@@ -59,7 +60,7 @@ namespace ReportService.Telegram
             switch (descriptorMessageTextType)
             {
                 case TelegramMessageTextType.PlainText:
-                    return ParseMode.Default;
+                    return ParseMode.None;
                 case TelegramMessageTextType.Html:
                     return ParseMode.Html;
                 case TelegramMessageTextType.MarkdownV2:

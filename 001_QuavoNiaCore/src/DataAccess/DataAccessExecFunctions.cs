@@ -7,10 +7,10 @@ public static class DataAccessExecFunctions
     {
 
         private static SqlCommand CompileSqlCommand(this DatabaseConnection databaseConnection, DataAccessParameters dataAccessParameters, int commandTimeout = 0) =>
-            NewSqlCommand(databaseConnection, dataAccessParameters, commandTimeout: commandTimeout).AddParameters(dataAccessParameters);
+            DataAccessCommandFunctions.NewSqlCommand(databaseConnection, dataAccessParameters, commandTimeout: commandTimeout).AddParameters(dataAccessParameters);
 
         private static SqlCommand CompileStoredProcedureSqlCommand(this DatabaseConnection databaseConnection, DataAccessParameters dataAccessParameters) =>
-            NewStoredProcedureSqlCommand(databaseConnection, dataAccessParameters).AddParameters(dataAccessParameters);
+            DataAccessCommandFunctions.NewStoredProcedureSqlCommand(databaseConnection, dataAccessParameters).AddParameters(dataAccessParameters);
 
         /// <summary>
         /// Runs the statement and returns the same connection so further calls can be chained on

@@ -16,7 +16,7 @@ namespace QuavoNia.Core.DataAccess
         /// A timeout of 0 is passed straight through to the command helper.
         /// </summary>
         public static DataTable FetchData(this DatabaseConnection databaseConnection, DataAccessParameters dataAccessParameters, int commandTimeout = 0) => 
-            NewSqlCommand(databaseConnection, dataAccessParameters, commandTimeout: commandTimeout)
+            DataAccessCommandFunctions.NewSqlCommand(databaseConnection, dataAccessParameters, commandTimeout: commandTimeout)
             .AddParameters(dataAccessParameters)
             .NewSqlDataAdapter()
             .FillDataTable();

@@ -18,7 +18,8 @@ namespace QuavoNia.Core.DataAccess
         /// </summary>
         public static T MapRowTo<T>(this DataRow row)
         {
-            var target = (T)Activator.CreateInstance(typeof(T));
+            // Boxed once, so members of a struct T are set on the copy that is returned.
+            object target = Activator.CreateInstance(typeof(T));
 
             var properties = target
                 .GetType()
@@ -41,7 +42,7 @@ namespace QuavoNia.Core.DataAccess
                 }
             });
 
-            return target;
+            return (T)target;
         }
 
 

@@ -40,7 +40,7 @@ namespace QuavoNia.Core.DataAccess
             // bare key name.
             return (keyName + "-exists").GetFromCacheOr<bool>(() => DataAccessConnectionFunctions.GetConnectionString().WrapInTransaction(
                 connection => connection.ExecScalar<int>(sql.NewDataAccessParameters().AddSqlParameter("@keyName", keyName)) == 1),
-                expiryPolicy: CacheExpiryPolicy.Sliding);
+                cacheExpiryPolicy: CacheExpiryPolicy.Sliding);
         }
         
         public static string[] GetKeyNamesStartsWith(this string startWithKeyName)
@@ -68,7 +68,7 @@ namespace QuavoNia.Core.DataAccess
             // Cached under the bare key name with sliding expiry. SetKeyValue evicts this entry.
             return keyName.GetFromCacheOr<object>(() => DataAccessConnectionFunctions.GetConnectionString().WrapInTransaction(
                 connection => connection.ExecScalar<object>(sql.NewDataAccessParameters().AddSqlParameter("@keyName", keyName))),
-                expiryPolicy: CacheExpiryPolicy.Sliding);
+                cacheExpiryPolicy: CacheExpiryPolicy.Sliding);
         }
         
         public static void SetKeyValue(this string keyName, object keyValue)
@@ -88,9 +88,9 @@ update {KeyValuesTableName}
 if @@ROWCOUNT = 0
   insert into {KeyValuesTableName} (KeyName, KeyValue) values (@keyName, @keyValue);
 ";
-            // Removes only the entry stored under the bare key name, so the next GetKeyValue reads
-            // the table.
+            // Removes the value and "-exists" entries, so the next reads go to the table.
             keyName.RemoveFromCache();
+            (keyName + "-exists").RemoveFromCache();
             DataAccessConnectionFunctions.GetConnectionString().WrapInTransaction(
                 connection => connection.ExecScalar<object>(
                     sql.NewDataAccessParameters().AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue)));

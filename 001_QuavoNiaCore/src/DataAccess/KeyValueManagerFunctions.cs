@@ -31,9 +31,8 @@ namespace QuavoNia.Core.DataAccess
 
 
         /// <summary>
-        /// The result is cached under the key name plus "-exists", without the cache prefix.
-        /// SetKeyValue does not clear this entry, so a cached false remains after the key is
-        /// inserted.
+        /// The result is cached under the key name plus "-exists", without the cache prefix;
+        /// SetKeyValue clears it.
         /// </summary>
         public static bool GetKeyNameExists(this KeyValueManager keyValueManager, string keyName)
         {
@@ -43,7 +42,7 @@ namespace QuavoNia.Core.DataAccess
                + "select 1 else select 0;";
             
             return (keyName + "-exists").GetFromCacheOr<bool>(
-                () => keyValueManager.DatabaseConnectionString.WrapInTransaction(connection => connection.ExecScalar<int>(NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName)) == 1));
+                () => keyValueManager.DatabaseConnectionString.WrapInTransaction(connection => connection.ExecScalar<int>(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName)) == 1));
         }
 
         /// <summary>
@@ -57,7 +56,7 @@ namespace QuavoNia.Core.DataAccess
                         + " from " + keyValueManager.TableName
                         + " where " + keyValueManager.FieldNameKey + " like @startWithKeyName + '%'";
             return keyValueManager.DatabaseConnectionString
-                .WrapInTransaction(connection => connection.FetchData(NewDataAccessParameters(sql).AddSqlParameter("@startWithKeyName", startWithKeyName.EmptyIfNull())).AsEnumerable().Select(a => a.Field<string>("KeyName")).ToArray());
+                .WrapInTransaction(connection => connection.FetchData(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@startWithKeyName", startWithKeyName.EmptyIfNull())).AsEnumerable().Select(a => a.Field<string>("KeyName")).ToArray());
         }
 
         /// <summary>
@@ -91,7 +90,7 @@ namespace QuavoNia.Core.DataAccess
                         // A custom SelectStatementProvider fully replaces the default query. Its
                         // result must still contain a column named FieldNameValue.
                         var dataAccessParameters = keyValueManager.SelectStatementProvider?.Invoke(keyValueManager, keyName)
-                            ?? NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName);
+                            ?? DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName);
 
                         // Only the first row is used. No row yields null.
                         return connection.FetchData(dataAccessParameters).AsEnumerable().FirstOrDefault()?.Field<object>(keyValueManager.FieldNameValue);
@@ -119,9 +118,10 @@ if @@ROWCOUNT = 0
             // The cache entry is dropped before the write, so a read racing the write can re-cache
             // the old value.
             BuildCacheKeyName(keyValueManager, keyName).RemoveFromCache();
+            (keyName + "-exists").RemoveFromCache();
 
             keyValueManager.DatabaseConnectionString
-                .WrapInTransaction(connection => connection.ExecScalar<object>(NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue)));
+                .WrapInTransaction(connection => connection.ExecScalar<object>(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue)));
         }
     }
 }

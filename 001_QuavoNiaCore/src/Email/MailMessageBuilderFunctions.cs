@@ -86,7 +86,7 @@ namespace QuavoNia.Core.Email
             var contentType = ContentTypeFunctions.GetContentType(emailAttachment.FileName);
             
             return emailAttachment.HasFileDataStream
-                ? new Attachment(emailAttachment.FileDataStream, contentType) {Name = emailAttachment.FileDescription}
+                ? new Attachment(emailAttachment.FileDataStream, new System.Net.Mime.ContentType(contentType)) {Name = emailAttachment.FileDescription}
                 : new Attachment(emailAttachment.FileName, contentType) {Name = emailAttachment.FileDescription};
         }
 

@@ -125,7 +125,7 @@ namespace QuavoNia.Core.ExceptionHandling
         /// Example:
         /// ExceptionHandlerFunctions.TryCatchFinally(() => { this.LogDebugLine("z Something"); throw new Exception("Something bad happened."); }, (exception) => { this.LogDebugLine("Exception: " + exception.Message); }, () => { this.LogDebugLine("Finally"); });
         /// </summary>
-        public static void TryCatchFinally(Action doAction, [CanBeNull] Action<Exception> onException, [CanBeNull] Action onFinally)
+        public static void TryCatchFinally(this Action doAction, [CanBeNull] Action<Exception> onException, [CanBeNull] Action onFinally)
         {
             try
             {

@@ -9,35 +9,35 @@ namespace QuavoNia.Core.ExceptionHandling
     {
         [Pure]
         [NotNull]
-        public static Result<T> Try<T>([NotNull] Func<Result<T>> func, string exceptionMessageFormatString = "") {
+        public static Result<T> Try<T>([NotNull] Func<Result<T>> func, string exceptionMessageFormatString = "{0}") {
             try
             {
                 return func();
             }
             catch (Exception exception)
             {
-                // The format string should contain {0} for the exception message; with the default
-                // empty string the failure message is empty.
-                return Result.Fail<T>(string.Format(exceptionMessageFormatString, exception.Message));
+                // The format string should contain {0} for the exception message; the default
+                // gives the exception message itself.
+                return Result.Failure<T>(string.Format(exceptionMessageFormatString, exception.Message));
             }
         }
 
         [Pure]
         [NotNull]
-        public static Result<T> Try<T>([NotNull] Func<T> func, string exceptionMessageFormatString = "") {
+        public static Result<T> Try<T>([NotNull] Func<T> func, string exceptionMessageFormatString = "{0}") {
             try
             {
-                return Result.Ok(func());
+                return Result.Success(func());
             }
             catch (Exception exception)
             {
-                return Result.Fail<T>(string.Format(exceptionMessageFormatString, exception.Message));
+                return Result.Failure<T>(string.Format(exceptionMessageFormatString, exception.Message));
             }
         }
 
         [Pure]
         [NotNull]
-        public static Result<T> TryCatchWithLogging<T>([NotNull] Func<Result<T>> func, string exceptionMessageFormatString = "")
+        public static Result<T> TryCatchWithLogging<T>([NotNull] Func<Result<T>> func, string exceptionMessageFormatString = "{0}")
         {
             try
             {
@@ -48,7 +48,7 @@ namespace QuavoNia.Core.ExceptionHandling
                 // The format string itself is logged first, then the exception.
                 exceptionMessageFormatString.LogException();
                 exception.LogException();
-                return Result.Fail<T>(string.Format(exceptionMessageFormatString, exception.Message));
+                return Result.Failure<T>(string.Format(exceptionMessageFormatString, exception.Message));
             }
         }
 

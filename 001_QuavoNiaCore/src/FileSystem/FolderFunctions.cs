@@ -75,7 +75,6 @@ namespace QuavoNia.Core.FileSystem
         [Pure]
         public static bool FolderIsEmpty([NotNull] this string folderName) => !Directory.EnumerateFileSystemEntries(folderName).Any();
 
-        [Impure]
         public static void DeleteFolder([NotNull] this string folderName, bool mustBeEmpty = true)
         {
             if (!folderName.FolderExists()) return;

@@ -54,10 +54,9 @@ namespace QuavoNia.Core.Tools
 		public static void UpdateCache(this string keyName, object value)
 		{
 			var memoryCacheItem = MemoryCache.GetCacheItem(keyName);
-			// Only replaces the value on a fetched item copy; the stored entry and its expiry
-			// policy are not set again.
+			// Replaces the stored value of an existing entry, which gets the default policy again.
 			if (memoryCacheItem != null)
-				memoryCacheItem.Value = value;
+				MemoryCache.Set(keyName, value, GetCacheItemPolicy(3600, CacheExpiryPolicy.Sliding));
 		}
 
 		/// <summary>

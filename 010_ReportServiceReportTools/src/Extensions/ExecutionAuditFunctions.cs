@@ -63,11 +63,12 @@ namespace ReportService.ReportTools.Extensions
             switch (eventArgs.SendTextMessageActivity)
             {
                 case SendTextMessageActivity.Queue:
+                case SendTextMessageActivity.None:
                     break;
-                case SendTextMessageActivity.SendToTelegram:
+                case SendTextMessageActivity.Telegram:
                     log.AppendLine($"Distribution list: {descriptor.TelegramDistributionList}");
                     break;
-                case SendTextMessageActivity.SendEmail:
+                case SendTextMessageActivity.Email:
                     log.AppendLine($"From: {descriptor.EmailOutput.From}");
                     // Distribution lists are expanded so the log holds each address, joined with
                     // ";".
@@ -91,6 +92,7 @@ namespace ReportService.ReportTools.Extensions
             switch (eventArgs.RunReportActivity)
             {
                 case RunReportActivity.Queue:
+                case RunReportActivity.RunReport:
                     break;
                 case RunReportActivity.Print:
                     // Logs the resolved printer name rather than the slug, using the same fallback
@@ -101,7 +103,7 @@ namespace ReportService.ReportTools.Extensions
                     log.AppendLine($"To: {string.Join(";", descriptor.EmailOutput.To.ExplodeEmailDistributionLists().Select(a => $"{a}").ToArray())}");
                     log.AppendLine($"Subject: {descriptor.EmailOutput.Subject}");
                     break;
-                case RunReportActivity.SaveAsFile:
+                case RunReportActivity.SaveToFile:
                     log.AppendLine($"File name: {descriptor.SaveToFileOutput.FileName}");
                     log.AppendLine($"Format: {descriptor.SaveToFileOutput.OutputFormat}");
                     break;

@@ -21,9 +21,9 @@ namespace ReportService.ReportTools.Layout
 		/// </summary>
 		public static Result<XtraReport> TryLoadReport(string reportSlug)
 		{
-			if (reportSlug.IsNullOrWhiteSpace()) return Result.Fail<XtraReport>("Report slug may not be blank.");
+			if (reportSlug.IsNullOrWhiteSpace()) return Result.Failure<XtraReport>("Report slug may not be blank.");
 			var reportId = GetReportLayoutId(reportSlug);
-			if (reportId <= 0) return Result.Fail<XtraReport>($"Cannot find report ID for report slug '{reportSlug}'. Add {SystemOptionsKeyNames.ReportId(reportSlug)} key to the SystemOptions table and set the value to the report layout ID (ReportDesignLayouts.Id) that you want to run.");
+			if (reportId <= 0) return Result.Failure<XtraReport>($"Cannot find report ID for report slug '{reportSlug}'. Add {SystemOptionsKeyNames.ReportId(reportSlug)} key to the SystemOptions table and set the value to the report layout ID (ReportDesignLayouts.Id) that you want to run.");
 			return TryLoadReport(reportId);
 		}
 
@@ -36,10 +36,10 @@ namespace ReportService.ReportTools.Layout
 
 		static Result<XtraReport> TryLoadReport(int reportDesignLayoutId)
 		{
-			if (reportDesignLayoutId <= 0) return Result.Fail<XtraReport>($"Report design ID ({reportDesignLayoutId}) not valid.");
+			if (reportDesignLayoutId <= 0) return Result.Failure<XtraReport>($"Report design ID ({reportDesignLayoutId}) not valid.");
 
 			var report = LoadReport(reportDesignLayoutId);
-			return report != null ? Result.Ok(report) : Result.Fail<XtraReport>($"Report (ID:{reportDesignLayoutId}) layout not found.");
+			return report != null ? Result.Success(report) : Result.Failure<XtraReport>($"Report (ID:{reportDesignLayoutId}) layout not found.");
 		}
 
 		public static XtraReport LoadReport(int reportDesignLayoutId)

@@ -28,7 +28,7 @@ namespace ReportService.ReportTools.Queues
             {
                 LoggingFunctions.LogInfo($"START:Processing email batch: {reportDescriptorEmailBatch.BatchId}");
                 reportDescriptorEmailBatch.RunReports()
-                    .OnSuccess(runReportDescriptors => { reportDescriptorEmailBatch.SendEmail(runReportDescriptors); });
+                    .Tap(runReportDescriptors => { reportDescriptorEmailBatch.SendEmail(runReportDescriptors); });
                 LoggingFunctions.LogInfo($"END:Processing email batch: {reportDescriptorEmailBatch.BatchId}");
             } );
         }
@@ -65,7 +65,7 @@ namespace ReportService.ReportTools.Queues
                 // The subscription must exist before enqueueing, or fast reports could publish
                 // their SaveReport event before it is heard.
                 subscription = RunReportCompletedObservable.GetObservable()
-                    .Where(a => requestIds.Contains(((RunReportDescriptor) a.Sender).RequestId) && a.EventArgs.RunReportActivity == RunReportActivity.SaveReport)
+                    .Where(a => requestIds.Contains(((RunReportDescriptor) a.Sender).RequestId) && a.EventArgs.RunReportActivity == RunReportActivity.SaveToFile)
                     .Subscribe(p =>
                     {
                         // Counts one down per SaveReport event, success or failure; the wait below
@@ -92,15 +92,15 @@ namespace ReportService.ReportTools.Queues
                         LoggingFunctions.LogException($"RequestId:{i.RunReportDescriptor.RequestId}: {i.ErrorMessage}");
                     
                     // Any single failed report cancels the email for the whole batch.
-                    return Result.Fail<RunReportDescriptor[]>("Cannot send email");
+                    return Result.Failure<RunReportDescriptor[]>("Cannot send email");
                 }
 
-                return Result.Ok(runReportDescriptors);
+                return Result.Success(runReportDescriptors);
             }
             catch (Exception e)
             {
                 LoggingFunctions.LogException(e);
-                return Result.Fail<RunReportDescriptor[]>(e.GetExceptionMessages());
+                return Result.Failure<RunReportDescriptor[]>(e.GetExceptionMessages());
             }
             finally
             {

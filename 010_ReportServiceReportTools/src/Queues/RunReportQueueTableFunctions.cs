@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using ReportService.Api.Models;
 using ReportService.LocalDataAccess.DataAccess;
 using ReportService.LocalDataAccess.Models;
-using ReportService.LocalDataAccess.Models.Enums;
 using ReportService.ReportTools.Extensions;
 using ReportService.ReportTools.RunReport;
 using ReportService.Tools.Extensions;

@@ -2,7 +2,6 @@ using System.Linq;
 using ReportService.Api.Models;
 using ReportService.LocalDataAccess.DataAccess;
 using ReportService.LocalDataAccess.Models;
-using ReportService.LocalDataAccess.Models.Enums;
 using ReportService.ReportTools.Extensions;
 using QuavoNia.Core.DataAccess;
 using QuavoNia.Core.Logging;

@@ -37,34 +37,34 @@ namespace ReportService.ReportTools.RunReport
             LoggingFunctions.LogInfo($"{descriptor.RequestId}:START:Run report: {descriptor.ReportSlug}");
 
             // Each step runs only if the previous one succeeded; the first failure skips straight
-            // to OnBoth and then OnFailure.
+            // to Finally and then TapError.
             ReportDesignLayoutFunctions.TryLoadReport(descriptor.ReportSlug)
-                .OnSuccess(report =>
+                .Bind(report =>
                 {
                     reportInstance = report; 
                     return NewContext(descriptor, report, preview);
                 })
-                .OnSuccess(SetReportOptions)
-                .OnSuccess(SetReportDataSource)
-                .OnSuccess(SetReportParameters)
-                .OnSuccess(ReportPrintFunctions.PrintReport)
-                .OnSuccess(ReportEmailFunctions.EmailReport)
-                .OnSuccess(ReportSaveToFileFunctions.SaveToFileReport)
-                .OnBoth(result =>
+                .Bind(SetReportOptions)
+                .Bind(SetReportDataSource)
+                .Bind(SetReportParameters)
+                .Bind(ReportPrintFunctions.PrintReport)
+                .Bind(ReportEmailFunctions.EmailReport)
+                .Bind(ReportSaveToFileFunctions.SaveToFileReport)
+                .Finally(result =>
                 {
                     // Disposal happens after print, email and save and before the completion
                     // event, so subscribers must not touch the report instance.
                     reportInstance?.Dispose();
                     return result;
                 })
-                .OnSuccess(context =>
+                .Tap(context =>
                 {
                     RunReportCompletedObservable.Publish(
                         descriptor,
                         RunReportCompletedArgs.Success(RunReportActivity.RunReport, descriptor.RequestId)
                         );
                 })
-                .OnFailure(message =>
+                .TapError(message =>
                 {
                     descriptor.LogError(message);
                     onFailure?.Invoke(message);
@@ -83,7 +83,7 @@ namespace ReportService.ReportTools.RunReport
             this RunReportDescriptor reportDescriptor,
             XtraReport report,
             bool preview)
-            => Result.Ok(new RunReportContext
+            => Result.Success(new RunReportContext
             {
                 Preview = preview,
                 Report = report,
@@ -92,7 +92,7 @@ namespace ReportService.ReportTools.RunReport
 
         private static Result<RunReportContext> SetReportOptions(RunReportContext context)
         {
-            return Result.Ok(
+            return Result.Success(
                 context.WithReport(report =>
                 {
                     report.ShowPrintMarginsWarning = false;
@@ -111,7 +111,7 @@ namespace ReportService.ReportTools.RunReport
             {
                 // Connection lookup and decryption can throw, so this step turns exceptions into a
                 // failed Result to keep the chain's failure path.
-                result = Result.Ok(
+                result = Result.Success(
                     context.WithReport(report =>
                     {
                         var connectionParameters =
@@ -124,7 +124,7 @@ namespace ReportService.ReportTools.RunReport
             catch (Exception e)
             {
                 LoggingFunctions.LogException(e);
-                result = Result.Fail<RunReportContext>(e.GetExceptionMessages());
+                result = Result.Failure<RunReportContext>(e.GetExceptionMessages());
             }
 
             return result;
@@ -148,7 +148,7 @@ namespace ReportService.ReportTools.RunReport
         
         private static Result<RunReportContext> SetReportParameters(RunReportContext context)
         {
-            return Result.Ok(
+            return Result.Success(
                 context.WithReport(report =>
                 {
                     var reportParameters = context.ReportDescriptor.ReportParameters;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using CSharpFunctionalExtensions;
-using QuavoNia.Core.Callbacks;
 using QuavoNia.Core.Logging;
 using QuavoNia.Core.Strings;
 
@@ -16,7 +15,7 @@ namespace ReportService.ReportTools.RunReport
 	public static class ReportEmailFunctions
 	{
 		public static Result<RunReportContext> EmailReport(RunReportContext context) =>
-			!context.ReportDescriptor.Email ? Result.Ok(context) : SendEmail(context);
+			!context.ReportDescriptor.Email ? Result.Success(context) : SendEmail(context);
 
 		private static Result<RunReportContext> SendEmail(RunReportContext context)
 		{
@@ -43,18 +42,18 @@ namespace ReportService.ReportTools.RunReport
 
 				RunReportCompletedObservable.Publish(
 					context.ReportDescriptor,
-					RunReportCompletedArgs.Success(RunReportActivity.Email, context.ReportDescriptor.RequestId));
+					RunReportCompletedArgs.Success(RunReportActivity.SendEmail, context.ReportDescriptor.RequestId));
 
-				return Result.Ok(context);
+				return Result.Success(context);
 			}
 			catch (Exception e)
 			{
 				e.LogException();
-				RunReportCompletedArgs args = RunReportCompletedArgs.Failed(RunReportActivity.Email, context.ReportDescriptor.RequestId);
+				RunReportCompletedArgs args = RunReportCompletedArgs.Failed(RunReportActivity.SendEmail, context.ReportDescriptor.RequestId);
 				args.ErrorMessage = e.GetExceptionMessages();
 				RunReportCompletedObservable.Publish(context.ReportDescriptor, args);
 
-				return Result.Fail<RunReportContext>(e.GetExceptionMessages());
+				return Result.Failure<RunReportContext>(e.GetExceptionMessages());
 			}
 		}
 	}

@@ -21,14 +21,14 @@ namespace ReportService.ReportTools.RunReport
 		{
 			if (runReportContext.ReportDescriptor.Print is false)
 			{
-				return Result.Ok(runReportContext);
+				return Result.Success(runReportContext);
 			}
 
 #pragma warning disable 612
 			return SetPrinterName(runReportContext)
-				.OnSuccess(SetNumberOfCopies)
-				.OnSuccess(Print)
-				.OnSuccess(
+				.Bind(SetNumberOfCopies)
+				.Bind(Print)
+				.Map(
 					context =>
 					{
 						RunReportCompletedObservable.Publish(
@@ -39,7 +39,7 @@ namespace ReportService.ReportTools.RunReport
 
 						return context;
 					})
-				.OnFailure(
+				.TapError(
 					message =>
 					{
 						RunReportCompletedArgs args = RunReportCompletedArgs.Failed(
@@ -54,7 +54,7 @@ namespace ReportService.ReportTools.RunReport
 		private static Result<RunReportContext> SetPrinterName(RunReportContext context)
 		{
 #pragma warning disable 612
-			return Result.Ok(
+			return Result.Success(
 				context.WithReport(
 					report =>
 					{
@@ -70,7 +70,7 @@ namespace ReportService.ReportTools.RunReport
 		private static Result<RunReportContext> SetNumberOfCopies(RunReportContext context)
 		{
 #pragma warning disable 612
-			return Result.Ok(
+			return Result.Success(
 				context.WithReport(
 					report =>
 					{
@@ -100,20 +100,20 @@ namespace ReportService.ReportTools.RunReport
 					{
 						printTool.ShowPreviewDialog();
 
-						return Result.Ok(context);
+						return Result.Success(context);
 					}
 
 					printTool.Print();
 					context.ReportDescriptor.LogInfo($"Sent to printer: {report.PrinterName}");
 				}
 
-				return Result.Ok(context);
+				return Result.Success(context);
 			}
 			catch (System.Exception e)
 			{
 				e.LogException();
 
-				return Result.Fail<RunReportContext>(e.GetExceptionMessages());
+				return Result.Failure<RunReportContext>(e.GetExceptionMessages());
 			}
 		}
 	}

@@ -18,7 +18,7 @@ namespace ReportService.ReportTools.RunReport
 	public static class ReportSaveToFileFunctions
 	{
 		public static Result<RunReportContext> SaveToFileReport(RunReportContext context) =>
-			!context.ReportDescriptor.SaveToFile ? Result.Ok(context) : Export(context);
+			!context.ReportDescriptor.SaveToFile ? Result.Success(context) : Export(context);
 
 		private static Result<RunReportContext> Export(RunReportContext context)
 		{
@@ -42,7 +42,7 @@ namespace ReportService.ReportTools.RunReport
 					context.ReportDescriptor,
 					RunReportCompletedArgs.Success(RunReportActivity.SaveToFile, context.ReportDescriptor.RequestId));
 
-				return Result.Ok(context);
+				return Result.Success(context);
 			}
 			catch (Exception e)
 			{
@@ -51,7 +51,7 @@ namespace ReportService.ReportTools.RunReport
 				args.ErrorMessage = e.GetExceptionMessages();
 				RunReportCompletedObservable.Publish(context.ReportDescriptor, args);
 
-				return Result.Fail<RunReportContext>(e.GetExceptionMessages());
+				return Result.Failure<RunReportContext>(e.GetExceptionMessages());
 			}
 		}
 

@@ -75,7 +75,7 @@ namespace ReportService.ReportTools.SendTextMessage
 							descriptor,
 							SendTextMessageCompletedArgs.Success(SendTextMessageActivity.Telegram));
 						break;
-					case SendChannelNotificationOutcome.Failure:
+					case SendChannelNotificationOutcome.Failed:
 						SendTextMessageCompletedObservable.Publish(
 							descriptor,
 							SendTextMessageCompletedArgs.Failed(

@@ -42,7 +42,7 @@ namespace ReportService.ReportTools.SendTextMessage
 										descriptor,
 										SendTextMessageCompletedArgs.Success(SendTextMessageActivity.Email));
 									break;
-								case SendEmailNotificationStatus.Exception:
+								case SendEmailNotificationStatus.Failed:
 									break;
 								default:
 									throw new System.ArgumentOutOfRangeException(nameof(status), status, null);

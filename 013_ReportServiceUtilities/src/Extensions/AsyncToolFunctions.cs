@@ -16,14 +16,17 @@ namespace ReportService.Utilities.Extensions
         {
             // Any exception escaping the async is logged here and swallowed, so callers never see
             // it and a failed run simply returns.
-            try
+            AsyncFunctions.RunAsync(token =>
             {
-                AsyncFunctions.RunAsync(asyncAction);
-            }
-            catch (Exception ex)
-            {
-                LoggingFunctions.LogException(ex);
-            }
+                try
+                {
+                    asyncAction(token);
+                }
+                catch (Exception ex)
+                {
+                    LoggingFunctions.LogException(ex);
+                }
+            });
         }
 
         /// <summary>

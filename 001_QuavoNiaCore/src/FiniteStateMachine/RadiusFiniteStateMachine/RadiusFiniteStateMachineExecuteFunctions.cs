@@ -1,5 +1,4 @@
 using System;
-using QuavoNia.Core.Observables.EventSubscriptions;
 
 namespace QuavoNia.Core.FiniteStateMachine.RadiusFiniteStateMachine {
   public static class RadiusFiniteStateMachineExecuteFunctions {

@@ -11,6 +11,7 @@ namespace QuavoNia.Core.FiniteStateMachine.RadiusFiniteStateMachine
         protected StateMachineContext(TState startingState)
         {
             StartingState = startingState;
+            CurrentState = startingState;
         }
 
         public bool AbortEventProcessing { get; set; }

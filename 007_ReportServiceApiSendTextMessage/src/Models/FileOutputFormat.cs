@@ -1,0 +1,15 @@
+namespace ReportService.Api.Models
+{
+    public enum FileOutputFormat
+    {
+        Pdf,
+        Csv,
+        Docx,
+        Html,
+        Image,
+        Rtf,
+        Text,
+        Xls,
+        Xlsx
+    }
+}

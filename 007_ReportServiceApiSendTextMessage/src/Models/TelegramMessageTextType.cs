@@ -1,0 +1,9 @@
+namespace ReportService.Api.Models
+{
+    public enum TelegramMessageTextType
+    {
+        PlainText,
+        Html,
+        MarkdownV2
+    }
+}

@@ -1,0 +1,6 @@
+namespace ReportService.Api.ReportPlugin
+{
+    public interface IReportDesignerPlugin
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace ReportService.Api.RunReport
+{
+    public enum RunReportActivity
+    {
+        Queue,
+        RunReport,
+        Print,
+        SendEmail,
+        SaveToFile
+    }
+}

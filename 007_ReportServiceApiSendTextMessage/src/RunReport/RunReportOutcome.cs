@@ -1,0 +1,8 @@
+namespace ReportService.Api.RunReport
+{
+    public enum RunReportOutcome
+    {
+        Success,
+        Failed
+    }
+}
