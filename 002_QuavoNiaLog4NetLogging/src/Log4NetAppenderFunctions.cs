@@ -15,7 +15,7 @@ namespace QuavoNia.Log4Net.Logging
         private const string LayoutPattern = "[%-5p][%d{yyyy-MM-dd HH:mm:ss}][%logger] - %message%newline";
         public static IAppender NewConsoleAppender(this Log4NetDefaultConfig log4NetDefaultConfig)
         {
-            var appender = new ColoredConsoleAppender
+            var appender = new ManagedColoredConsoleAppender
             {
                 Target = "Console.Out",
                 Layout = NewPatternLayout()
@@ -23,10 +23,10 @@ namespace QuavoNia.Log4Net.Logging
 
             // Only these four levels get a colour; any other level prints in the default console
             // colour.
-            appender.AddMapping(Level.Info.NewLevelColor(ColoredConsoleAppender.Colors.Green));
-            appender.AddMapping(Level.Warn.NewLevelColor(ColoredConsoleAppender.Colors.Yellow));
-            appender.AddMapping(Level.Debug.NewLevelColor(ColoredConsoleAppender.Colors.Cyan));
-            appender.AddMapping(Level.Error.NewLevelColor(ColoredConsoleAppender.Colors.Red));
+            appender.AddMapping(Level.Info.NewLevelColor(System.ConsoleColor.Green));
+            appender.AddMapping(Level.Warn.NewLevelColor(System.ConsoleColor.Yellow));
+            appender.AddMapping(Level.Debug.NewLevelColor(System.ConsoleColor.Cyan));
+            appender.AddMapping(Level.Error.NewLevelColor(System.ConsoleColor.Red));
 
             // Filters must be added before ActivateOptions so the appender starts with them in
             // place.
@@ -36,9 +36,9 @@ namespace QuavoNia.Log4Net.Logging
             return appender;
         }
 
-        private static ColoredConsoleAppender.LevelColors NewLevelColor(this Level level, ColoredConsoleAppender.Colors color)
+        private static ManagedColoredConsoleAppender.LevelColors NewLevelColor(this Level level, System.ConsoleColor color)
         {
-            return new ColoredConsoleAppender.LevelColors
+            return new ManagedColoredConsoleAppender.LevelColors
             {
                 Level = level,
                 ForeColor = color
