@@ -126,11 +126,18 @@ namespace ReportService.Tests
         /// </summary>
         public static void ProcessReportQueue()
         {
-            var queue = (ConcurrentQueue<RunReportDescriptor>)typeof(EnqueueReportFunctions)
-                .GetField("ReportDescriptors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            while (queue.TryDequeue(out var descriptor))
+            while (ReportQueue.TryDequeue(out var descriptor))
                 ReportTools.RunReport.ExecuteReportFunctions.ExecuteRunReportDescriptor(descriptor);
         }
+
+        public static void ClearReportQueue()
+        {
+            while (ReportQueue.TryDequeue(out _)) { }
+        }
+
+        public static ConcurrentQueue<RunReportDescriptor> ReportQueue =>
+            (ConcurrentQueue<RunReportDescriptor>)typeof(EnqueueReportFunctions)
+                .GetField("ReportDescriptors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
         public static ConcurrentQueue<TextMessageDescriptor> TextMessageQueue =>
             (ConcurrentQueue<TextMessageDescriptor>)typeof(EnqueueTextMessageFunctions)
