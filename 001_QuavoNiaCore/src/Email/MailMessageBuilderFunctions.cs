@@ -8,10 +8,11 @@ namespace QuavoNia.Core.Email
     {
         /// <summary>
         /// Builds a new MailMessage from the EMailMessage. The send path disposes it, and that also
-        /// releases its attachment streams.
+        /// releases its attachment streams. The body is empty rather than null, which Mono's
+        /// SmtpClient cannot send with attachments.
         /// </summary>
         public static MailMessage NewMailMessage(this EMailMessage emailMessage) =>
-            new MailMessage()
+            new MailMessage { Body = string.Empty }
                 .AddFromAddressDetails(emailMessage)
                 .AddReplyToAddressDetails(emailMessage)
                 .AddToEMailAddresses(emailMessage)
@@ -81,12 +82,12 @@ namespace QuavoNia.Core.Email
 
         private static Attachment CreateNewAttachment(this EmailAttachment emailAttachment)
         {
-            // The content type always comes from FileName, even for streams. FileDescription
-            // becomes the name the recipient sees.
-            var contentType = ContentTypeFunctions.GetContentType(emailAttachment.FileName);
+            // The content type always comes from FileName, even for streams; an unknown one is sent
+            // as application/octet-stream. FileDescription becomes the name the recipient sees.
+            var contentType = ContentTypeFunctions.GetContentType(emailAttachment.FileName) ?? MediaTypeNames.Application.Octet;
             
             return emailAttachment.HasFileDataStream
-                ? new Attachment(emailAttachment.FileDataStream, new System.Net.Mime.ContentType(contentType)) {Name = emailAttachment.FileDescription}
+                ? new Attachment(emailAttachment.FileDataStream, new ContentType(contentType)) {Name = emailAttachment.FileDescription}
                 : new Attachment(emailAttachment.FileName, contentType) {Name = emailAttachment.FileDescription};
         }
 

@@ -5,7 +5,7 @@ namespace ReportService.Api.Models
     /// </summary>
     public class EmailAddressDescriptor
     {
-        public string DisplayName { get; set; }
+        public string DisplayName { get; set; } = "";
         public string EmailAddress { get; set; }
 
         public override string ToString() => string.IsNullOrWhiteSpace(DisplayName) ? EmailAddress : $"{DisplayName} <{EmailAddress}>";

@@ -1,0 +1,218 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+using CSharpFunctionalExtensions;
+using QuavoNia.Core.BackgroundServices;
+using QuavoNia.Core.Encryption;
+using QuavoNia.Core.ExceptionHandling;
+using QuavoNia.Core.FlowControl;
+using QuavoNia.Core.Lists;
+using QuavoNia.Core.Tools;
+using ReportService.Utilities.Extensions;
+using Xunit;
+
+namespace ReportService.Tests.Library
+{
+    /// <summary>
+    /// Cache, throttle, rate limit, time-out, encryption, timers and loops, conditional flow,
+    /// ResultFunctions.Try and 013 AsyncToolFunctions.RunAsync.
+    /// </summary>
+    public class CoreToolsTests
+    {
+        public CoreToolsTests() => TestEnvironment.Start();
+
+        private static string NewKey() => "lib-cache-" + Guid.NewGuid().ToString("N");
+
+        [Fact]
+        public void GetFromCacheOr_ComputesOnce_NullIsNotStored()
+        {
+            var key = NewKey();
+            var calls = 0;
+            Assert.Equal("v1", key.GetFromCacheOr<string>(() => { calls++; return "v1"; }));
+            Assert.Equal("v1", key.GetFromCacheOr<string>(() => { calls++; return "v2"; }));
+            Assert.Equal(1, calls);
+
+            var nullKey = NewKey();
+            nullKey.GetFromCacheOr<string>(() => { calls++; return null; });
+            nullKey.GetFromCacheOr<string>(() => { calls++; return null; });
+            Assert.Equal(3, calls);
+
+            key.RemoveFromCache();
+            Assert.Equal("v3", key.GetFromCacheOr<string>(() => "v3"));
+        }
+
+        [Fact]
+        public void UpdateCache_ReplacesAStoredValue_ButAddsNoMissingKey()
+        {
+            var key = NewKey();
+            key.GetFromCacheOr<int>(() => 1);
+            key.UpdateCache(2);
+            Assert.Equal(2, key.GetFromCacheOr<int>(() => 99));
+
+            var missing = NewKey();
+            missing.UpdateCache(5);
+            Assert.Equal(7, missing.GetFromCacheOr<int>(() => 7));
+        }
+
+        [Fact]
+        public void ActionThrottle_SkipsRepeatsWithinThePeriod_PerItem()
+        {
+            var throttle = new ActionThrottle(TimeSpan.FromMilliseconds(300));
+            var runs = 0;
+            throttle.ExecuteThrottled(1, () => runs++);
+            throttle.ExecuteThrottled(1, () => runs++);
+            throttle.ExecuteThrottled(2, () => runs++);
+            Assert.Equal(2, runs);
+
+            Thread.Sleep(400);
+            throttle.ExecuteThrottled(1, () => runs++);
+            Assert.Equal(3, runs);
+        }
+
+        [Theory]
+        [InlineData(60, true)]
+        [InlineData(0, false)]
+        public void RateLimit_MoreExecutionsThanAllowedInTheWindow_WaitTheThrottlePeriod(int windowSeconds, bool expectWait)
+        {
+            var context = 2.NewRateLimitContext(windowSeconds, 1);
+            var watch = Stopwatch.StartNew();
+            context = context.Execute();
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(0.5));
+
+            context = context.Execute();
+            context.Execute();
+            Assert.Equal(expectWait, watch.Elapsed >= TimeSpan.FromSeconds(0.9));
+        }
+
+        [Fact]
+        public void TimeOut_ReportsExpiry_AndWaitEndsEarlyOnCancellation()
+        {
+            var expired = TimeSpan.FromMilliseconds(200).StartTimeOut();
+            Assert.False(expired());
+            Thread.Sleep(300);
+            Assert.True(expired());
+
+            var watch = Stopwatch.StartNew();
+            TimeSpan.FromSeconds(30).WaitForTimeOut(new CancellationTokenSource(300).Token);
+            Assert.InRange(watch.Elapsed.TotalSeconds, 0.25, 5);
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("sa")]
+        [InlineData("pässwörd with spaces & symbols !#")]
+        [InlineData("a-long-smtp-password-that-spans-many-cipher-blocks-0123456789-abcdefghijklmnopqrstuvwxyz-0123456789")]
+        public void PasswordEncryptor_RoundTrips(string secret)
+        {
+            var encrypted = secret.EncryptString();
+            Assert.NotEqual(secret, encrypted);
+            Assert.Equal(secret, encrypted.DecryptString());
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("not base64 !")]
+        [InlineData("AAAAAAAAAAA=")]
+        public void PasswordEncryptor_DecryptingBlankOrForeignText_GivesEmpty(string data)
+        {
+            Assert.Equal(string.Empty, data.DecryptString());
+        }
+
+        [Fact]
+        public void EncryptionFunctions_RoundTripStringsAndBase64()
+        {
+            var encrypted = "Connection secret ü".Encrypt();
+            Assert.Equal("Connection secret ü", encrypted.DecryptToString());
+
+            var bytes = new byte[] { 1, 2, 3, 250 };
+            var base64 = bytes.EncryptToBase64();
+            Assert.NotEqual(Convert.ToBase64String(bytes), base64);
+            Assert.Equal(bytes, base64.DecryptFromBase64());
+        }
+
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(3600, true)]
+        public void LoopUntilCancellationRequest_SurvivesExceptions_AndWaitsUntilTheNextDueTime(int waitSeconds, bool expectSingleRun)
+        {
+            var runs = 0;
+            var reported = 0;
+            var marker = "lib-loop-" + Guid.NewGuid().ToString("N");
+            using (var cts = new CancellationTokenSource())
+            {
+                var loop = Task.Run(() => cts.Token.LoopUntilCancellationRequest(marker,
+                    () => DateTime.Now.AddSeconds(waitSeconds),
+                    () => { Interlocked.Increment(ref runs); throw new InvalidOperationException(marker); },
+                    _ => Interlocked.Increment(ref reported),
+                    withMillisecondsDelay: 20));
+                Thread.Sleep(500);
+                cts.Cancel();
+                Assert.True(loop.Wait(5000));
+            }
+
+            Assert.Equal(runs, reported);
+            Assert.Equal(expectSingleRun, runs == 1);
+            Assert.True(runs >= 1);
+            Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.ReadLog().Contains(marker)));
+        }
+
+        [Fact]
+        public void TimedService_RunsTheActionEverySeconds_UntilStopped()
+        {
+            using (var service = new TimedService())
+            {
+                Assert.Throws<ArgumentOutOfRangeException>(() => service.Start(0, () => { }));
+
+                var runs = 0;
+                service.Start(1, () => Interlocked.Increment(ref runs));
+                Assert.True(TestEnvironment.WaitFor(() => runs >= 2, 5));
+                service.Stop();
+                var stoppedAt = runs;
+                Thread.Sleep(1500);
+                Assert.InRange(runs, stoppedAt, stoppedAt + 1);
+            }
+        }
+
+        [Fact]
+        public void ConditionalChains_TakeTheFirstTrueBranchOnly()
+        {
+            var value = new ConditionalAssignment<string>().AssignIf(false, "a").AssignIf(true, "b").AssignIf(true, "c").GetValue("none");
+            Assert.Equal("b", value);
+            Assert.Equal("none", new ConditionalAssignment<string>().AssignIf(false, "a").GetValue("none"));
+
+            var calls = 0;
+            var result = new ConditionalExecuteFunction<int>()
+                .ExecuteIf(false, () => ++calls)
+                .ExecuteIf(true, () => ++calls * 10)
+                .ExecuteIf(true, () => ++calls * 100)
+                .GetResult(-1);
+            Assert.Equal(10, result);
+            Assert.Equal(1, calls);
+        }
+
+        [Theory]
+        [InlineData("{0}", "disk full")]
+        [InlineData("Saving failed: {0}", "Saving failed: disk full")]
+        public void ResultTry_ReturnsAFailureWithTheMessage_InsteadOfThrowing(string format, string expected)
+        {
+            var failed = ResultFunctions.Try<int>(() => throw new Exception("disk full"), format);
+            var failedResult = ResultFunctions.Try(new Func<Result<int>>(() => throw new Exception("disk full")), format);
+            var fromDefault = ResultFunctions.Try<int>(() => throw new Exception("disk full"));
+
+            Assert.Equal(expected, failed.Error);
+            Assert.Equal(expected, failedResult.Error);
+            Assert.Equal("disk full", fromDefault.Error);
+            Assert.Equal(0, failed.ValueOrDefault());
+            Assert.Equal(42, ResultFunctions.Try(() => 42).Value);
+        }
+
+        [Fact]
+        public void AsyncToolRunAsync_ExceptionFromTheAction_IsLogged()
+        {
+            var marker = "lib-async-" + Guid.NewGuid().ToString("N");
+            AsyncToolFunctions.RunAsync(_ => throw new InvalidOperationException(marker));
+            Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.ReadLog().Contains(marker)));
+        }
+    }
+}
