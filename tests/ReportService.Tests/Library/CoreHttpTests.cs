@@ -116,17 +116,32 @@ namespace ReportService.Tests.Library
         [Fact]
         public async Task ExecuteHttpRequest_ExceptionOnFirstAttempt_RetriesAfterTheDelay()
         {
-            using (var server = new Server((n, response) =>
+            // A raw listener: the first connection is reset without an answer, the second is answered.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var served = Task.Run(() =>
             {
-                if (n == 1) response.Abort();
-                else Answer(response, 200, "second");
-            }))
+                using (var first = listener.AcceptTcpClient()) first.Client.LingerState = new LingerOption(true, 0);
+                using (var second = listener.AcceptTcpClient())
+                {
+                    var stream = second.GetStream();
+                    var reader = new StreamReader(stream);
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                    var answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 6\r\nConnection: close\r\n\r\nsecond");
+                    stream.Write(answer, 0, answer.Length);
+                }
+            });
+            try
             {
-                var context = await NewContext(server.Url, new[] { 0 }).ExecuteHttpRequest();
+                var context = await NewContext($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/", new[] { 0 }).ExecuteHttpRequest();
 
-                Assert.Equal(2, server.Requests.Count);
+                Assert.True(served.Wait(5000));
                 Assert.Null(context.RequestException);
                 Assert.Equal("second", context.HttpClientRestResponse.Content);
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 

@@ -50,16 +50,19 @@ namespace ReportService.Tests.Library
         }
 
         [Fact]
-        public void RadiusMachine_UnknownEventOrSecondStart_LeavesStateAndCollectsTheError()
+        public void RadiusMachine_UnknownEvent_LeavesStateAndCollectsTheError_LaterStartDoesNotReenter()
         {
             var machine = NewDoorMachine();
             var context = (DoorContext)machine.Start(new DoorContext(Door.Open));
             context = (DoorContext)machine.TriggerEvent(DoorEvent.Lock, context);
-            context = (DoorContext)machine.Start(context);
-
             Assert.Equal(Door.Open, context.CurrentState);
-            Assert.Equal(new[] { "enter Open" }, context.Log);
             Assert.Contains("no transition registered for trigger event Lock from state Open", Assert.Single(context.Exceptions).Message);
+
+            // Once the machine has moved on, Start does not enter the starting state again.
+            context = (DoorContext)machine.TriggerEvent(DoorEvent.Close, context);
+            context = (DoorContext)machine.Start(context);
+            Assert.Equal(Door.Closed, context.CurrentState);
+            Assert.Equal(new[] { "enter Open", "exit Open", "enter Closed" }, context.Log);
         }
 
         [Fact]
