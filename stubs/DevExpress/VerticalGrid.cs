@@ -35,7 +35,20 @@ namespace DevExpress.XtraVerticalGrid
             set
             {
                 _selectedObject = value;
+                if (value != null) ExpandNestedObjects(value.GetType(), new System.Collections.Generic.HashSet<System.Type>());
                 Grid.SelectedObject = _autoGenerateRows ? value : null;
+            }
+        }
+
+        /// <summary>Generated rows show the properties of nested objects as child rows.</summary>
+        private static void ExpandNestedObjects(System.Type type, System.Collections.Generic.HashSet<System.Type> seen)
+        {
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(type))
+            {
+                var propertyType = property.PropertyType;
+                if (propertyType == typeof(string) || !propertyType.IsClass || typeof(System.Collections.IEnumerable).IsAssignableFrom(propertyType) || !seen.Add(propertyType)) continue;
+                TypeDescriptor.AddAttributes(propertyType, new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
+                ExpandNestedObjects(propertyType, seen);
             }
         }
 
