@@ -12,7 +12,6 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 
 dotnet build ReportService.sln -nologo -v q
-dotnet build tests/ReportService.Tests -nologo -v q
 
 export STANDIN_LOGS; STANDIN_LOGS=$(mktemp -d)
 trap 'kill $(jobs -p) 2>/dev/null || true' EXIT

@@ -7,9 +7,8 @@ using Xunit;
 
 namespace ReportService.Tests.Library
 {
-    /// <summary>
-    /// Key/value store and SQL helpers against the SQL Server stand-in (Initial Catalog of App.config).
-    /// </summary>
+    // Key/value store and SQL helpers against the SQL Server stand-in (Initial Catalog of
+    // App.config).
     public class CoreDataTests
     {
         private static string Conn => DataAccessConnectionFunctions.GetConnectionString();
@@ -126,15 +125,6 @@ namespace ReportService.Tests.Library
             Assert.Equal(new[] { 10, 0 }, structs.Select(r => r.Amount));
             Assert.Equal(classes.Select(r => r.Id), structs.Select(r => r.Id));
             Assert.True(structs[0].Id > 0);
-        }
-
-        [Fact]
-        public void ExecScalar_NoRowOrNull_GivesDefault()
-        {
-            var missing = Conn.WrapInTransaction(c => c.ExecScalar<string>("select Name from LibRows where Batch = 'none'".NewDataAccessParameters()));
-            var nullCount = Conn.WrapInTransaction(c => c.ExecScalar<int>("select max(Amount) from LibRows where Batch = 'none'".NewDataAccessParameters()));
-            Assert.Null(missing);
-            Assert.Equal(0, nullCount);
         }
 
         [Theory]

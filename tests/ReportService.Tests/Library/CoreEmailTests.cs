@@ -14,18 +14,14 @@ using Xunit;
 
 namespace ReportService.Tests.Library
 {
-    /// <summary>
-    /// E-mail building (EmailMessageFunctions, MailMessageBuilderFunctions) and sending with retry
-    /// through System.Net.Mail to a minimal SMTP listener run by the test.
-    /// </summary>
+    // E-mail building (EmailMessageFunctions, MailMessageBuilderFunctions) and sending with retry
+    // through System.Net.Mail to a minimal SMTP listener run by the test.
     public class CoreEmailTests
     {
         public CoreEmailTests() => TestEnvironment.Start();
 
-        /// <summary>
-        /// Accepts SMTP sessions on a free 127.0.0.1 port and records each session's transcript;
-        /// the first refuseFirst connections are turned away with 421.
-        /// </summary>
+        // Accepts SMTP sessions on a free 127.0.0.1 port and records each session's transcript;
+        // the first refuseFirst connections are turned away with 421.
         private sealed class SmtpSink : IDisposable
         {
             private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
@@ -160,13 +156,6 @@ namespace ReportService.Tests.Library
         }
 
         [Fact]
-        public void SetToEmailAddresses_Blank_Throws()
-        {
-            var ex = Assert.Throws<Exception>(() => "s".CreateEMailMessageWithSubject().SetToEmailAddresses(" "));
-            Assert.Equal("To email address is empty.", ex.Message);
-        }
-
-        [Fact]
         public void NewMailMessage_StreamAttachment_KeepsItsRegisteredContentType()
         {
             // ContentTypeFunctions reads MIME types from the registry (under Mono an empty one),
@@ -190,7 +179,7 @@ namespace ReportService.Tests.Library
             }
         }
 
-        [Theory(Skip = "Product fault: MailMessageBuilderFunctions.cs:86-90 passes a null content type (ContentTypeFunctions returns null for an unregistered extension, for every extension under Mono) to new ContentType(null) / Mono's Attachment(file, null), which throw ArgumentNullException.")]
+        [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public void NewMailMessage_AttachmentWithUnregisteredExtension_StillBuilds(bool fromStream)

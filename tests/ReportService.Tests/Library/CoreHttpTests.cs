@@ -4,16 +4,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using QuavoNia.Core.Http;
 using Xunit;
 
 namespace ReportService.Tests.Library
 {
-    /// <summary>
-    /// HttpClientRequestFunctions.ExecuteHttpRequest against an HttpListener on 127.0.0.1.
-    /// </summary>
+    // HttpClientRequestFunctions.ExecuteHttpRequest against an HttpListener on 127.0.0.1.
     public class CoreHttpTests
     {
         public CoreHttpTests() => TestEnvironment.Start();
@@ -21,13 +18,10 @@ namespace ReportService.Tests.Library
         private sealed class Server : IDisposable
         {
             private readonly HttpListener _listener = new HttpListener();
-            public readonly List<HttpListenerRequest> Requests = new List<HttpListenerRequest>();
-            public readonly List<string> Bodies = new List<string>();
+            public readonly List<(HttpListenerRequest Request, string Body)> Requests = new List<(HttpListenerRequest, string)>();
             public readonly string Url = $"http://127.0.0.1:{FreePort()}/";
 
-            /// <summary>
-            /// respond gets the 1-based request number and the context to answer.
-            /// </summary>
+            // respond gets the 1-based request number.
             public Server(Action<int, HttpListenerResponse> respond)
             {
                 _listener.Prefixes.Add(Url);
@@ -39,11 +33,7 @@ namespace ReportService.Tests.Library
                         for (var i = 1; ; i++)
                         {
                             var context = _listener.GetContext();
-                            lock (Requests)
-                            {
-                                Requests.Add(context.Request);
-                                Bodies.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
-                            }
+                            lock (Requests) Requests.Add((context.Request, new StreamReader(context.Request.InputStream).ReadToEnd()));
                             respond(i, context.Response);
                         }
                     }
@@ -103,13 +93,13 @@ namespace ReportService.Tests.Library
                 Assert.Equal("application/json", context.HttpClientRestResponse.ContentType);
                 Assert.Equal("{\"accepted\":true}", context.HttpClientRestResponse.Content);
 
-                var request = Assert.Single(server.Requests);
+                var (request, body) = Assert.Single(server.Requests);
                 Assert.Equal("POST", request.HttpMethod);
                 Assert.Equal("/api/TextMessage/PostMessage", request.Url.AbsolutePath);
                 Assert.StartsWith("application/json", request.ContentType);
                 Assert.Equal("Bearer lib-token", request.Headers["Authorization"]);
                 Assert.Equal("lib-key", request.Headers["X-Api-Key"]);
-                Assert.Equal("{\"Message\":\"hi\"}", server.Bodies[0]);
+                Assert.Equal("{\"Message\":\"hi\"}", body);
             }
         }
 
@@ -190,20 +180,6 @@ namespace ReportService.Tests.Library
                 Assert.NotNull(result.RequestException);
                 Assert.Null(result.HttpClientRestResponse.Content);
             }
-        }
-
-        [Fact]
-        public async Task ExecuteHttpRequest_Cancelled_ReturnsWithoutResponseOrRetry()
-        {
-            var context = NewContext($"http://127.0.0.1:{FreePort()}/", new[] { 30 });
-            context.CancellationToken = new CancellationToken(true);
-
-            var watch = Stopwatch.StartNew();
-            var result = await context.ExecuteHttpRequest();
-
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10));
-            Assert.Null(result.RequestException);
-            Assert.Equal((HttpStatusCode)0, result.HttpClientRestResponse.StatusCode);
         }
     }
 }

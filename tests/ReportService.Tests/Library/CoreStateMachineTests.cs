@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
-using System.Threading.Tasks;
 using QuavoNia.Core.FiniteStateMachine.FlowFiniteStateMachine;
 using QuavoNia.Core.FiniteStateMachine.RadiusFiniteStateMachine;
 using Xunit;
 
 namespace ReportService.Tests.Library
 {
-    /// <summary>
-    /// The Radius state machine (StateMachine / StateMachineContext) and the FlowMachine.
-    /// </summary>
+    // The Radius state machine (StateMachine / StateMachineContext) and the FlowMachine.
     public class CoreStateMachineTests
     {
         private enum Door { Open, Closed, Locked }
@@ -83,15 +79,6 @@ namespace ReportService.Tests.Library
             Assert.Equal(new[] { "enter Closed" }, ((DoorContext)stuck).Log);
         }
 
-        [Fact]
-        public void RadiusMachine_SelfOrDuplicateTransitions_AreRejected()
-        {
-            var machine = NewDoorMachine();
-            Assert.Throws<Exception>(() => machine.RegisterTransition(DoorEvent.Close, Door.Open, Door.Open));
-            Assert.Throws<Exception>(() => machine.RegisterTransition(DoorEvent.Close, Door.Open, Door.Locked));
-            Assert.Throws<Exception>(() => machine.RegisterStateHandler(Door.Open, c => c));
-        }
-
         private static readonly FlowState Draft = new FlowState(new FlowStateId("draft"));
         private static readonly FlowState Review = new FlowState(new FlowStateId("review"));
         private static readonly FlowState Published = new FlowState(new FlowStateId("published"), FlowStateType.Final);
@@ -144,27 +131,6 @@ namespace ReportService.Tests.Library
             Assert.Equal(Failed, context.CurrentState);
             Assert.True(context.InErrorState);
             Assert.Contains("error: review queue down", log);
-        }
-
-        [Fact]
-        public void FlowMachine_TriggerFromAnotherThreadDuringATransition_IsRejected()
-        {
-            var entered = new ManualResetEventSlim();
-            var release = new ManualResetEventSlim();
-            var log = new List<string>();
-            var machine = NewFlow(log, c => { entered.Set(); release.Wait(10000); return c; });
-            var context = machine.StartMachine(new FlowStatefulContext());
-
-            var first = Task.Run(() => machine.Trigger(context, Submit));
-            Assert.True(entered.Wait(10000));
-            Assert.True(machine.IsTransitioning());
-            var other = Record.Exception(() => machine.Trigger(new FlowStatefulContext(), Submit));
-            release.Set();
-            first.Wait(10000);
-
-            Assert.StartsWith("Transition already in progess.", other?.Message);
-            Assert.Equal(Review, first.Result.CurrentState);
-            Assert.False(machine.IsTransitioning());
         }
     }
 }

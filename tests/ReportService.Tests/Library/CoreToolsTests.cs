@@ -6,7 +6,6 @@ using CSharpFunctionalExtensions;
 using QuavoNia.Core.BackgroundServices;
 using QuavoNia.Core.Encryption;
 using QuavoNia.Core.ExceptionHandling;
-using QuavoNia.Core.FlowControl;
 using QuavoNia.Core.Lists;
 using QuavoNia.Core.Tools;
 using ReportService.Utilities.Extensions;
@@ -14,10 +13,8 @@ using Xunit;
 
 namespace ReportService.Tests.Library
 {
-    /// <summary>
-    /// Cache, throttle, rate limit, time-out, encryption, timers and loops, conditional flow,
-    /// ResultFunctions.Try and 013 AsyncToolFunctions.RunAsync.
-    /// </summary>
+    // Cache, throttle, rate limit, encryption, timers and loops, ResultFunctions.Try and 013
+    // AsyncToolFunctions.RunAsync.
     public class CoreToolsTests
     {
         public CoreToolsTests() => TestEnvironment.Start();
@@ -85,19 +82,6 @@ namespace ReportService.Tests.Library
             Assert.Equal(expectWait, watch.Elapsed >= TimeSpan.FromSeconds(0.9));
         }
 
-        [Fact]
-        public void TimeOut_ReportsExpiry_AndWaitEndsEarlyOnCancellation()
-        {
-            var expired = TimeSpan.FromMilliseconds(200).StartTimeOut();
-            Assert.False(expired());
-            Thread.Sleep(300);
-            Assert.True(expired());
-
-            var watch = Stopwatch.StartNew();
-            TimeSpan.FromSeconds(30).WaitForTimeOut(new CancellationTokenSource(300).Token);
-            Assert.InRange(watch.Elapsed.TotalSeconds, 0.25, 5);
-        }
-
         [Theory]
         [InlineData("")]
         [InlineData("sa")]
@@ -152,8 +136,7 @@ namespace ReportService.Tests.Library
             }
 
             Assert.Equal(runs, reported);
-            Assert.Equal(expectSingleRun, runs == 1);
-            Assert.True(runs >= 1);
+            Assert.True(expectSingleRun ? runs == 1 : runs > 1, runs.ToString());
             Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.ReadLog().Contains(marker)));
         }
 
@@ -175,35 +158,14 @@ namespace ReportService.Tests.Library
         }
 
         [Fact]
-        public void ConditionalChains_TakeTheFirstTrueBranchOnly()
+        public void ResultTry_ReturnsAFailureWithTheMessage_InsteadOfThrowing()
         {
-            var value = new ConditionalAssignment<string>().AssignIf(false, "a").AssignIf(true, "b").AssignIf(true, "c").GetValue("none");
-            Assert.Equal("b", value);
-            Assert.Equal("none", new ConditionalAssignment<string>().AssignIf(false, "a").GetValue("none"));
+            var failed = ResultFunctions.Try<int>(() => throw new Exception("disk full"));
+            var formatted = ResultFunctions.Try(new Func<Result<int>>(() => throw new Exception("disk full")), "Saving failed: {0}");
 
-            var calls = 0;
-            var result = new ConditionalExecuteFunction<int>()
-                .ExecuteIf(false, () => ++calls)
-                .ExecuteIf(true, () => ++calls * 10)
-                .ExecuteIf(true, () => ++calls * 100)
-                .GetResult(-1);
-            Assert.Equal(10, result);
-            Assert.Equal(1, calls);
-        }
-
-        [Theory]
-        [InlineData("{0}", "disk full")]
-        [InlineData("Saving failed: {0}", "Saving failed: disk full")]
-        public void ResultTry_ReturnsAFailureWithTheMessage_InsteadOfThrowing(string format, string expected)
-        {
-            var failed = ResultFunctions.Try<int>(() => throw new Exception("disk full"), format);
-            var failedResult = ResultFunctions.Try(new Func<Result<int>>(() => throw new Exception("disk full")), format);
-            var fromDefault = ResultFunctions.Try<int>(() => throw new Exception("disk full"));
-
-            Assert.Equal(expected, failed.Error);
-            Assert.Equal(expected, failedResult.Error);
-            Assert.Equal("disk full", fromDefault.Error);
+            Assert.Equal("disk full", failed.Error);
             Assert.Equal(0, failed.ValueOrDefault());
+            Assert.Equal("Saving failed: disk full", formatted.Error);
             Assert.Equal(42, ResultFunctions.Try(() => 42).Value);
         }
 

@@ -20,7 +20,7 @@ namespace ReportService.Tests.Product
             UseTestMessagingOptions();
         }
 
-        public static void UseTestMessagingOptions()
+        internal static void UseTestMessagingOptions()
         {
             KeyValueFunctions.SetKeyValue("telegram-notification-distribution-list-tests", "tests-config");
             KeyValueFunctions.SetKeyValue("telegram-notification-config-tests-config", "{\"BotApiTokenSlug\":\"tests\",\"ChannelIdSlug\":\"tests\",\"MessageTextType\":\"PlainText\"}");
