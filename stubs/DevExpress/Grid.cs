@@ -129,7 +129,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class GridView : BaseView
     {
         private readonly List<GridColumn> _shownColumns = new List<GridColumn>();
-        private bool _filling;
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
         public GridColumnSortInfoCollection SortInfo { get; } = new GridColumnSortInfoCollection();
@@ -154,11 +153,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 rows = ordered.ToList();
             }
 
-            _filling = true;
-            try
             {
-                grid.CellValueChanged -= WriteBack;
-                grid.CellValueChanged += WriteBack;
                 grid.ReadOnly = !OptionsBehavior.Editable;
                 grid.Rows.Clear();
                 grid.Columns.Clear();
@@ -181,24 +176,6 @@ namespace DevExpress.XtraGrid.Views.Grid
                 var keep = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => focused != null && Equals(r.Tag, focused));
                 if (keep != null && _shownColumns.Count > 0) grid.CurrentCell = keep.Cells[0];
             }
-            finally
-            {
-                _filling = false;
-            }
-        }
-
-        /// <summary>Writes an edited cell back to the row object's property (only when Editable).</summary>
-        private void WriteBack(object sender, DataGridViewCellEventArgs e)
-        {
-            if (_filling || e.RowIndex < 0 || e.ColumnIndex < 0 || e.ColumnIndex >= _shownColumns.Count) return;
-            var grid = (DataGridView)sender;
-            var row = grid.Rows[e.RowIndex].Tag;
-            var property = row == null ? null : TypeDescriptor.GetProperties(row)[_shownColumns[e.ColumnIndex].FieldName];
-            if (property == null || property.IsReadOnly) return;
-            var value = grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
-            property.SetValue(row, value is string text && property.PropertyType != typeof(string)
-                                       ? property.Converter.ConvertFromString(text)
-                                       : value);
         }
 
         private static List<object> ReadRows(object dataSource)

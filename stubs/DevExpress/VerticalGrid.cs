@@ -47,9 +47,17 @@ namespace DevExpress.XtraVerticalGrid
             {
                 var propertyType = property.PropertyType;
                 if (propertyType == typeof(string) || !propertyType.IsClass || typeof(System.Collections.IEnumerable).IsAssignableFrom(propertyType) || !seen.Add(propertyType)) continue;
-                TypeDescriptor.AddAttributes(propertyType, new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
+                TypeDescriptor.AddAttributes(propertyType, new TypeConverterAttribute(typeof(NestedObjectConverter)));
                 ExpandNestedObjects(propertyType, seen);
             }
+        }
+
+        /// <summary>Expandable in the grid, which asks with a context; asked without one (as JSON
+        /// serializers do) it converts to nothing, so the type is still written as an object.</summary>
+        private class NestedObjectConverter : ExpandableObjectConverter
+        {
+            public override bool CanConvertTo(ITypeDescriptorContext context, System.Type destinationType) =>
+                context != null && base.CanConvertTo(context, destinationType);
         }
 
         public void BeginInit()
