@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
@@ -142,6 +143,28 @@ namespace ReportService.Tests
         public static ConcurrentQueue<TextMessageDescriptor> TextMessageQueue =>
             (ConcurrentQueue<TextMessageDescriptor>)typeof(EnqueueTextMessageFunctions)
                 .GetField("TextMessageDescriptors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>
+        /// Collects the events the filter accepts, from now on.
+        /// </summary>
+        public static System.Collections.Generic.List<T> Collect<T>(IObservable<System.Reactive.EventPattern<T>> observable, Func<System.Reactive.EventPattern<T>, bool> filter)
+        {
+            var events = new System.Collections.Generic.List<T>();
+            observable.Subscribe(e => { if (filter(e)) lock (events) events.Add(e.EventArgs); });
+            return events;
+        }
+
+        /// <summary>
+        /// The message the SMTP sink received that contains the marker.
+        /// </summary>
+        public static string SmtpSinkMessage(string marker)
+        {
+            string mail = null;
+            TestEnvironment.WaitFor(() => (mail = StandInLog("smtp.log").Split(new[] { "---------- MESSAGE FOLLOWS ----------" }, StringSplitOptions.None)
+                .LastOrDefault(a => a.Contains(marker))) != null);
+            Xunit.Assert.NotNull(mail);
+            return mail;
+        }
 
         public static object InvokePrivate(Type type, string method, params object[] arguments) =>
             type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, arguments);

@@ -44,6 +44,18 @@ namespace ReportService.Tests
         }
 
         /// <summary>
+        /// A 127.0.0.1 port nothing listens on just now.
+        /// </summary>
+        public static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>
         /// Polls until the condition holds or the time is up.
         /// </summary>
         public static bool WaitFor(Func<bool> condition, int seconds = 20)

@@ -56,7 +56,7 @@ namespace QuavoNia.Core.Tools
 			var memoryCacheItem = MemoryCache.GetCacheItem(keyName);
 			// Replaces the stored value of an existing entry, which gets the default policy again.
 			if (memoryCacheItem != null)
-				MemoryCache.Set(keyName, value, GetCacheItemPolicy(3600, CacheExpiryPolicy.Sliding));
+				keyName.AddToCache(value, 3600, CacheExpiryPolicy.Sliding);
 		}
 
 		/// <summary>

@@ -122,10 +122,7 @@ namespace ReportService.Tests.Library
         [Fact]
         public void SendWithRetry_NothingListening_ReportsFailedAfterTheRetries()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = TestEnvironment.FreePort();
 
             // Five retries wait 5+10+20+30+60 seconds before the send is given up.
             var (status, error) = SendAndWait(NewNotification("Unsent " + Guid.NewGuid()), port, 200);

@@ -19,7 +19,7 @@ namespace ReportService.Tests.Library
         {
             private readonly HttpListener _listener = new HttpListener();
             public readonly List<(HttpListenerRequest Request, string Body)> Requests = new List<(HttpListenerRequest, string)>();
-            public readonly string Url = $"http://127.0.0.1:{FreePort()}/";
+            public readonly string Url = $"http://127.0.0.1:{TestEnvironment.FreePort()}/";
 
             // respond gets the 1-based request number.
             public Server(Action<int, HttpListenerResponse> respond)
@@ -44,14 +44,6 @@ namespace ReportService.Tests.Library
             public void Dispose() => _listener.Close();
         }
 
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         private static void Answer(HttpListenerResponse response, int status, string body, string contentType = "text/plain")
         {
@@ -165,7 +157,7 @@ namespace ReportService.Tests.Library
         [InlineData(ExceptionRetryMode.SilentReturn, null)]
         public async Task ExecuteHttpRequest_NothingListening_FollowsTheHandlersRetryMode(ExceptionRetryMode? mode, string expectedMessage)
         {
-            var context = NewContext($"http://127.0.0.1:{FreePort()}/", new int[0]);
+            var context = NewContext($"http://127.0.0.1:{TestEnvironment.FreePort()}/", new int[0]);
             if (mode.HasValue) context.ExceptionHandler = (_, __) => mode.Value;
 
             if (expectedMessage != null)

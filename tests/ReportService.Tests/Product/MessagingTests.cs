@@ -36,7 +36,7 @@ namespace ReportService.Tests.Product
         }
 
         private static System.Collections.Generic.List<SendTextMessageCompletedArgs> Published(TextMessageDescriptor descriptor) =>
-            ReportServiceTests.Collect(SendTextMessageCompletedObservable.GetObservable(), e => e.Sender == descriptor);
+            Collect(SendTextMessageCompletedObservable.GetObservable(), e => e.Sender == descriptor);
 
         [Fact]
         public void TelegramMessageIsSentToTheListsChannelOnceWithinTheThrottle()
@@ -104,18 +104,6 @@ namespace ReportService.Tests.Product
 
             Assert.Equal(SendTextMessageOutcome.Failed, published.Single().SendTextMessageOutcome);
             Assert.Contains(message, published.Single().ErrorMessage);
-        }
-
-        /// <summary>
-        /// The message the SMTP sink received that contains the marker.
-        /// </summary>
-        public static string SmtpSinkMessage(string marker)
-        {
-            string mail = null;
-            TestEnvironment.WaitFor(() => (mail = StandInLog("smtp.log").Split(new[] { "---------- MESSAGE FOLLOWS ----------" }, StringSplitOptions.None)
-                .LastOrDefault(a => a.Contains(marker))) != null);
-            Assert.NotNull(mail);
-            return mail;
         }
     }
 }

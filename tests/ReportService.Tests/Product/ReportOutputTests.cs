@@ -23,7 +23,7 @@ namespace ReportService.Tests.Product
         }
 
         private static System.Collections.Generic.List<RunReportCompletedArgs> Published(RunReportDescriptor descriptor) =>
-            ReportServiceTests.Collect(RunReportCompletedObservable.GetObservable(), e => e.Sender == descriptor);
+            Collect(RunReportCompletedObservable.GetObservable(), e => e.Sender == descriptor);
 
         [Fact]
         public void RelativeFileNameIsSavedUnderTheRootWithTheFormatsExtensionAndMadeUnique()
@@ -79,7 +79,7 @@ namespace ReportService.Tests.Product
 
             descriptor.ExecuteRunReportDescriptor();
 
-            var mail = MessagingTests.SmtpSinkMessage(descriptor.EmailOutput.AttachmentFileName + ".pdf");
+            var mail = SmtpSinkMessage(descriptor.EmailOutput.AttachmentFileName + ".pdf");
             Assert.Contains("Subject: Report", mail);
             Assert.Contains("To: first@example.com, second@example.com", mail);
             Assert.Contains(published, a => a.RunReportActivity == RunReportActivity.SendEmail && a.RunReportOutcome == RunReportOutcome.Success);
@@ -105,7 +105,7 @@ namespace ReportService.Tests.Product
             var completed = RunBatch(batch);
 
             Assert.Equal(RunReportOutcome.Success, completed.RunReportOutcome);
-            var mail = MessagingTests.SmtpSinkMessage("Batch " + batch_marker);
+            var mail = SmtpSinkMessage("Batch " + batch_marker);
             Assert.Contains("first.csv", mail);
             Assert.Contains("second.txt", mail);
             Assert.True(TestEnvironment.WaitFor(() => !File.Exists(Path.Combine(folder, "first.csv"))));
@@ -132,7 +132,7 @@ namespace ReportService.Tests.Product
         /// </summary>
         private static RunReportCompletedArgs RunBatch(RunReportDescriptorEmailBatch batch)
         {
-            var completed = ReportServiceTests.Collect(EmailBatchCompletedObservable.GetObservable(), e => e.Sender == batch);
+            var completed = Collect(EmailBatchCompletedObservable.GetObservable(), e => e.Sender == batch);
             batch.EnqueueEmailBatch();
             TestEnvironment.WaitFor(() =>
             {

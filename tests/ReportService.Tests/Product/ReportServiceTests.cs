@@ -180,13 +180,6 @@ namespace ReportService.Tests.Product
             var ids = requestIds.Select(a => a.ToString()).ToArray();
             return LocalDbContextFunctions.WrapInLocalDbContext(context => context.EventAuditEntries.Where(a => ids.Contains(a.RequestId)).ToList());
         }
-
-        internal static List<T> Collect<T>(IObservable<System.Reactive.EventPattern<T>> observable, Func<System.Reactive.EventPattern<T>, bool> filter)
-        {
-            var events = new List<T>();
-            observable.Subscribe(e => { if (filter(e)) lock (events) events.Add(e.EventArgs); });
-            return events;
-        }
     }
 
     /// <summary>
