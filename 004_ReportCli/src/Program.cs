@@ -2,6 +2,7 @@ using QuavoNia.Core.AppSettings;
 using QuavoNia.Core.AssemblyTools;
 using QuavoNia.Core.Bootstrap;
 using QuavoNia.Core.DataAccess;
+using QuavoNia.Core.Email;
 using QuavoNia.Core.FileSystem;
 using QuavoNia.Core.Logging;
 using QuavoNia.Core.Strings;
@@ -53,7 +54,13 @@ namespace ReportCli
                 SendTelegramMessage(args);
             },
             exception => { exception.LogException(); },
-            () => { },
+            () =>
+            {
+                // E-mails are handed to background sends; wait for them so they are not lost when
+                // the process ends.
+                while (SendEmailNotificationAsyncFunctions.HasMessagesInQueueOrBeingSent())
+                    System.Threading.Thread.Sleep(100);
+            },
             RadiusProgramMainFunctions.FinallyPause.No);
         }
 

@@ -22,7 +22,8 @@ namespace ReportService.ReportTools.RunReport
 			try
 			{
 				FileOutputFormat fileOutputFormat = context.ReportDescriptor.SaveToFileOutput.OutputFormat;
-				string tempFileName = Path.GetTempFileName();
+				// Not created here: the export would make an existing name unique and write beside it.
+				string tempFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
 				var report = context.Report;
 				ReportSaveToFileFunctions.ExportReportToFile(report, tempFileName, fileOutputFormat);

@@ -54,12 +54,19 @@ namespace ReportService.Tests.Product
             var folder = NewTempFolder();
             var descriptor = NewSaveToFileDescriptor(StoreReportLayout("Sales"), Path.Combine(folder, "sales-{param:Region}"));
             descriptor.ReportParameters.Add(new ReportParameter("Region", "West"));
+            MessagingTests.UseTestMessagingOptions();
+            descriptor.Email = true;
+            descriptor.EmailOutput = new EmailOutputDescriptor { Subject = "Sales " + Guid.NewGuid(), AttachmentFileName = "sales", To = { new EmailAddressDescriptor { EmailAddress = "ann@example.org" } } };
 
             var (_, output) = RunProgram("ReportCli.exe", $"run-config-id={StoreConfiguration(descriptor)}");
 
             var file = Path.Combine(folder, "sales-West.csv");
             Assert.True(File.Exists(file), output);
             Assert.Contains("Region,West", File.ReadAllText(file));
+            // The e-mail is sent before ReportCli ends, not by a task the process ends with.
+            var mail = SmtpSinkMessage(descriptor.EmailOutput.Subject);
+            Assert.Contains("filename=sales.csv", mail);
+            Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(file)), mail);
         }
 
         [Fact]
