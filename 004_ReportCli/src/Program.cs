@@ -4,6 +4,7 @@ using QuavoNia.Core.Bootstrap;
 using QuavoNia.Core.DataAccess;
 using QuavoNia.Core.Email;
 using QuavoNia.Core.FileSystem;
+using QuavoNia.Core.Lists;
 using QuavoNia.Core.Logging;
 using QuavoNia.Core.Strings;
 using QuavoNia.Log4Net.Logging;
@@ -54,13 +55,9 @@ namespace ReportCli
                 SendTelegramMessage(args);
             },
             exception => { exception.LogException(); },
-            () =>
-            {
-                // E-mails are handed to background sends; wait for them so they are not lost when
-                // the process ends.
-                while (SendEmailNotificationAsyncFunctions.HasMessagesInQueueOrBeingSent())
-                    System.Threading.Thread.Sleep(100);
-            },
+            // E-mails are handed to background sends; wait for them so they are not lost when the
+            // process ends.
+            () => 100.LoopWhileTrue(SendEmailNotificationAsyncFunctions.HasMessagesInQueueOrBeingSent),
             RadiusProgramMainFunctions.FinallyPause.No);
         }
 
