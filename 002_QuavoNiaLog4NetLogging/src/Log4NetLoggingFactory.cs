@@ -52,9 +52,16 @@ namespace QuavoNia.Log4Net.Logging
             return NewLoggerContext(DefaultConfig(logFileRootPath, logFileName, logName));
         }
 
+        private static Func<string, LoggerContext> _loggerFactoryFunction;
+
+        /// <summary>
+        /// Every call shares one factory, so only the first call configures log4net; later calls
+        /// get their named logger on the same appenders.
+        /// </summary>
         public static LoggerContext NewLoggerContext(Log4NetDefaultConfig log4NetDefaultConfig)
         {
-            return GetLoggerFactoryFunction(log => log.ConfigureLog(log4NetDefaultConfig)).Invoke(log4NetDefaultConfig.LogName);
+            _loggerFactoryFunction ??= GetLoggerFactoryFunction(log => log.ConfigureLog(log4NetDefaultConfig));
+            return _loggerFactoryFunction.Invoke(log4NetDefaultConfig.LogName);
         }
 
 
@@ -68,6 +75,7 @@ namespace QuavoNia.Log4Net.Logging
             // Captured by the returned function, so each factory configures log4net once, on its
             // first call, not once per process.
             var configurationIsComplete = false;
+            var configurationLock = new object();
 
             return logName =>
             {
@@ -75,11 +83,12 @@ namespace QuavoNia.Log4Net.Logging
                 // was passed.
                 var logger = LogManager.GetLogger(string.IsNullOrWhiteSpace(logName) ? "LOG" : logName);
 
-                if (!configurationIsComplete)
-                {
-                    logger = configureLoggerFunc.Invoke(logger);
-                    configurationIsComplete = true;
-                }
+                lock (configurationLock)
+                    if (!configurationIsComplete)
+                    {
+                        logger = configureLoggerFunc.Invoke(logger);
+                        configurationIsComplete = true;
+                    }
 
                 return new LoggerContext
                 {

@@ -41,9 +41,9 @@ namespace ReportService.Telegram
                 text: message,
                 parseMode: descriptor.MessageTextType.GetParseMode()
             );
-            // Blocks until the send ends. Wait throws an AggregateException when the task faults,
-            // so that exception propagates rather than reaching the Failed branch below.
-            task.Wait();
+            // Blocks until the send ends. The wait is on a continuation, so a faulted send does not
+            // throw here and reaches the Failed branch below.
+            task.ContinueWith(_ => { }).Wait();
 
             if (task.IsFaulted)
             {

@@ -14,7 +14,7 @@ namespace QuavoNia.Core.Aggregate
         /// <param name="items"></param>
         public Aggregate(ICombinable identity, List<ICombinable> items)
         {
-            // The struct keeps a reference to the given list, so changes made by Total are visible
+            // The struct keeps a reference to the given list, so changes made to it are visible
             // to every copy of this aggregate.
             Identity = identity;
             Items = items;

@@ -14,9 +14,8 @@ namespace QuavoNia.Core.Aggregate
         /// <returns></returns>
         public static ICombinable Total(this Core.Aggregate.Aggregate aggregate)
         {
-            // Items is the caller's list, so the identity is appended to it and each call adds
-            // another copy to that list.
-            var items = aggregate.Items;
+            // A copy of the caller's list, so the identity is never appended to Items itself.
+            var items = aggregate.Items.ToList();
             items.Add(aggregate.Identity);
             // The identity is combined last; with an empty item list the result is just the
             // identity.

@@ -34,7 +34,7 @@ namespace QuavoNia.Core.AssemblyPlugin
             var type = assembly.GetType(fullClassName);
             // The signature check uses the argument runtime types, so a single token argument
             // requires a method taking exactly CancellationToken.
-            IfThenElseFunctions.IfFalseThrow(type.HasMethod(methodName, parameters), $"Class {fullClassName} either does not have a method called {methodName}, or the method does not have the correct signature. The method must be static and have a single parameter of type CancellationToken.");
+            IfThenElseFunctions.IfFalseThrow(type != null && type.HasMethod(methodName, parameters), $"Class {fullClassName} either does not have a method called {methodName}, or the method does not have the correct signature. The method must be static and have a single parameter of type CancellationToken.");
             return type.InvokeStaticMethod(methodName, parameters);
         }
     }

@@ -36,9 +36,8 @@ namespace QuavoNia.Core.AssemblyTools
         public static object InvokeStaticMethod(this Assembly assembly, string fullClassName, string methodName)
         {
             var type = assembly.GetType(fullClassName);
-            // A class name not found in the assembly leaves type null, and HasMethod then throws a
-            // NullReferenceException instead of this message.
-            IfThenElseFunctions.IfFalseThrow(type.HasMethod(methodName), $"Class {fullClassName} does not have a parameterless method called {methodName}");
+            // A class name not found in the assembly leaves type null, which gets this message too.
+            IfThenElseFunctions.IfFalseThrow(type != null && type.HasMethod(methodName), $"Class {fullClassName} does not have a parameterless method called {methodName}");
             return type.InvokeStaticMethod(methodName);
         }
 

@@ -11,6 +11,8 @@ namespace QuavoNia.Core.BackgroundServices
 
         private readonly Action _timerCallback;
 
+        private bool _stopped;
+
         public SecondsTimer(Action callback, int seconds)
         {
             _timerCallback = callback;
@@ -23,6 +25,8 @@ namespace QuavoNia.Core.BackgroundServices
 
         public void Dispose()
         {
+            // Stopped first, so a run still in progress does not reschedule the disposed timer.
+            StopTimer();
             _timer?.Dispose();
         }
 
@@ -31,25 +35,34 @@ namespace QuavoNia.Core.BackgroundServices
             try
             {
                 // The timer is rescheduled only after the callback returns or throws, so the delay
-                // counts from the end of each run.
-                StopTimer();
+                // counts from the end of each run; a StopTimer during the run keeps it stopped.
+                _timer.Change(-1, -1);
 
                 _timerCallback();
             }
             finally
             {
-                StartTimer();
+                lock (_timer)
+                    if (!_stopped) _timer.Change(_milliseconds, -1);
             }
         }
 
         public void StartTimer()
         {
-            _timer.Change(_milliseconds, -1);
+            lock (_timer)
+            {
+                _stopped = false;
+                _timer.Change(_milliseconds, -1);
+            }
         }
 
         public void StopTimer()
         {
-            _timer.Change(-1, -1);
+            lock (_timer)
+            {
+                _stopped = true;
+                _timer.Change(-1, -1);
+            }
         }
     }
 }

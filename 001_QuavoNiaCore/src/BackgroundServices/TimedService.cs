@@ -16,6 +16,7 @@ namespace QuavoNia.Core.BackgroundServices
             // Zero or negative delays are rejected before any timer is created.
             if (delaySeconds <= 0) throw new ArgumentOutOfRangeException(nameof(delaySeconds));
 
+            _timer?.Dispose();
             _timer = new SecondsTimer(action, delaySeconds);
 
             _timer.StartTimer();

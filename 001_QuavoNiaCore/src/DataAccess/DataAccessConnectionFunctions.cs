@@ -94,14 +94,17 @@ namespace QuavoNia.Core.DataAccess
                 });
         
         /// <summary>
-        /// Rollback must precede Close. Nulling Connection makes repeat calls no-ops.
+        /// Rollback must precede Close. Nulling Connection makes repeat calls no-ops. A rollback
+        /// that fails, e.g. because the server already ended the transaction, still closes the
+        /// connection and does not replace the caller's exception.
         /// </summary>
         public static DatabaseConnection CloseWithRollback(this DatabaseConnection databaseConnection) =>
             IfThenElseFunctions.IfTrueThen(IsConnectionClosed(databaseConnection),
                 () => databaseConnection,
                 () =>
                 {
-                    databaseConnection = RollbackTransaction(databaseConnection);
+                    try { databaseConnection = RollbackTransaction(databaseConnection); }
+                    catch (Exception) { databaseConnection.Transaction = null; }
                     databaseConnection.Connection.Close();
                     databaseConnection.Connection = null;
                     return databaseConnection;

@@ -49,7 +49,7 @@ namespace QuavoNia.Core.DataAccess
         private static bool TrySetPropertyValue<T>(this DataColumn column, DataRow row, IEnumerable<PropertyInfo> properties, T t)
         {
             var match = properties
-                .FirstOrDefault(p => p.Name.ToLowerNullOrEmpty() == column.ColumnName.ToLowerNullOrEmpty());
+                .FirstOrDefault(p => p.CanWrite && p.Name.ToLowerNullOrEmpty() == column.ColumnName.ToLowerNullOrEmpty());
             if (match == null)
                 return false;
 

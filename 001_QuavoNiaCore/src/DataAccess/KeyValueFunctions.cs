@@ -88,12 +88,13 @@ update {KeyValuesTableName}
 if @@ROWCOUNT = 0
   insert into {KeyValuesTableName} (KeyName, KeyValue) values (@keyName, @keyValue);
 ";
-            // Removes the value and "-exists" entries, so the next reads go to the table.
-            keyName.RemoveFromCache();
-            (keyName + "-exists").RemoveFromCache();
             DataAccessConnectionFunctions.GetConnectionString().WrapInTransaction(
                 connection => connection.ExecScalar<object>(
-                    sql.NewDataAccessParameters().AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue)));
+                    sql.NewDataAccessParameters().AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue ?? DBNull.Value)));
+            // Removes the value and "-exists" entries after the write, so the next reads go to the
+            // table.
+            keyName.RemoveFromCache();
+            (keyName + "-exists").RemoveFromCache();
         }
     }
 }

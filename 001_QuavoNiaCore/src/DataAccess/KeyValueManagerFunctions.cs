@@ -31,8 +31,7 @@ namespace QuavoNia.Core.DataAccess
 
 
         /// <summary>
-        /// The result is cached under the key name plus "-exists", without the cache prefix;
-        /// SetKeyValue clears it.
+        /// The result is cached under the prefixed key name plus "-exists"; SetKeyValue clears it.
         /// </summary>
         public static bool GetKeyNameExists(this KeyValueManager keyValueManager, string keyName)
         {
@@ -41,7 +40,7 @@ namespace QuavoNia.Core.DataAccess
                + $"  where {keyValueManager.FieldNameKey} = @keyName) "
                + "select 1 else select 0;";
             
-            return (keyName + "-exists").GetFromCacheOr<bool>(
+            return (BuildCacheKeyName(keyValueManager, keyName) + "-exists").GetFromCacheOr<bool>(
                 () => keyValueManager.DatabaseConnectionString.WrapInTransaction(connection => connection.ExecScalar<int>(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName)) == 1));
         }
 
@@ -56,7 +55,7 @@ namespace QuavoNia.Core.DataAccess
                         + " from " + keyValueManager.TableName
                         + " where " + keyValueManager.FieldNameKey + " like @startWithKeyName + '%'";
             return keyValueManager.DatabaseConnectionString
-                .WrapInTransaction(connection => connection.FetchData(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@startWithKeyName", startWithKeyName.EmptyIfNull())).AsEnumerable().Select(a => a.Field<string>("KeyName")).ToArray());
+                .WrapInTransaction(connection => connection.FetchData(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@startWithKeyName", startWithKeyName.EmptyIfNull())).AsEnumerable().Select(a => a.Field<string>(keyValueManager.FieldNameKey)).ToArray());
         }
 
         /// <summary>
@@ -106,22 +105,22 @@ namespace QuavoNia.Core.DataAccess
 
         public static void SetKeyValue(this KeyValueManager keyValueManager, string keyName, object keyValue)
         {
-            // Update-then-insert keyed on @@ROWCOUNT writes both columns by the fixed names
-            // KeyName and KeyValue.
+            // Update-then-insert keyed on @@ROWCOUNT writes both columns by the manager's field
+            // names.
             var sql = $@"
 update {keyValueManager.TableName}
- set KeyValue = @keyValue
- where KeyName = @keyName;
+ set {keyValueManager.FieldNameValue} = @keyValue
+ where {keyValueManager.FieldNameKey} = @keyName;
 if @@ROWCOUNT = 0
-  insert into {keyValueManager.TableName} (KeyName, KeyValue) values (@keyName, @keyValue);
+  insert into {keyValueManager.TableName} ({keyValueManager.FieldNameKey}, {keyValueManager.FieldNameValue}) values (@keyName, @keyValue);
 ";
-            // The cache entry is dropped before the write, so a read racing the write can re-cache
-            // the old value.
-            BuildCacheKeyName(keyValueManager, keyName).RemoveFromCache();
-            (keyName + "-exists").RemoveFromCache();
-
             keyValueManager.DatabaseConnectionString
-                .WrapInTransaction(connection => connection.ExecScalar<object>(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue)));
+                .WrapInTransaction(connection => connection.ExecScalar<object>(DataAccessParameterFunctions.NewDataAccessParameters(sql).AddSqlParameter("@keyName", keyName).AddSqlParameter("@keyValue", keyValue ?? DBNull.Value)));
+
+            // The cache entries are dropped after the write, so a read racing the write does not
+            // re-cache the old value.
+            BuildCacheKeyName(keyValueManager, keyName).RemoveFromCache();
+            (BuildCacheKeyName(keyValueManager, keyName) + "-exists").RemoveFromCache();
         }
     }
 }

@@ -29,10 +29,9 @@ namespace QuavoNia.Core.Dates
 
         public static DateTime FromUnixTimeLocal(long unixTime)
         {
-            // The epoch is built as local midnight, so the result is offset by the host's zone
-            // rather than being a true Unix instant.
-            var epochTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local);
-            return epochTime.AddSeconds(unixTime);
+            // Built in UTC first, so the local time shown is that of the real Unix instant.
+            var epochTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            return epochTime.AddSeconds(unixTime).ToLocalTime();
         }
 
         public static DateTime FromUnixTimeUtc(long unixTime)

@@ -19,7 +19,7 @@ namespace QuavoNia.Core.Email
 
             // Looks the extension up in the Windows registry, so the answer depends on what is
             // installed on the machine.
-            var fileExtension = Registry.ClassesRoot.OpenSubKey(extension);
+            using var fileExtension = Registry.ClassesRoot.OpenSubKey(extension);
 
             if (fileExtension == null)
             {

@@ -47,10 +47,10 @@ namespace QuavoNia.Core.Email
 
         private static MailMessage AddCcEMailAddresses(this MailMessage mailMessage, EMailMessage emailMessage)
         {
-            // Both address and name must be non-null because both are trimmed before parsing.
-            // Stray spaces would otherwise end up in the header.
+            // Both are trimmed before parsing, so stray spaces do not end up in the header. The
+            // address must be non-null; a null name means none.
             foreach (var ccEMailAddress in emailMessage.CcAddresses)
-                mailMessage.CC.Add(new MailAddress(ccEMailAddress.EMailAddress.Trim(), ccEMailAddress.Name.Trim()));
+                mailMessage.CC.Add(new MailAddress(ccEMailAddress.EMailAddress.Trim(), ccEMailAddress.Name?.Trim()));
 
             return mailMessage;
         }
@@ -58,7 +58,7 @@ namespace QuavoNia.Core.Email
         private static MailMessage AddToEMailAddresses(this MailMessage mailMessage, EMailMessage emailMessage)
         {
             foreach (var toEmailAddress in emailMessage.ToAddresses)
-                mailMessage.To.Add(new MailAddress(toEmailAddress.EMailAddress.Trim(), toEmailAddress.Name.Trim()));
+                mailMessage.To.Add(new MailAddress(toEmailAddress.EMailAddress.Trim(), toEmailAddress.Name?.Trim()));
 
             return mailMessage;
         }
@@ -100,13 +100,14 @@ namespace QuavoNia.Core.Email
 
         /// <summary>
         /// The body is carried only in alternate views, and Body is never set. If both texts are
-        /// blank, the message has no body part.
+        /// blank, the message has no body part. The HTML view comes last, as the one mail clients
+        /// prefer.
         /// </summary>
         private static MailMessage AddBody(this MailMessage mailMessage, EMailMessage emailMessage)
         {
             mailMessage
-                .AddHtmlBody(emailMessage)
-                .AddPlainTextBody(emailMessage);
+                .AddPlainTextBody(emailMessage)
+                .AddHtmlBody(emailMessage);
 
             return mailMessage;
         }

@@ -15,8 +15,8 @@ namespace QuavoNia.Core.Email
         
         /// <summary>
         /// When sendAsync is true, this returns at once, and failures reach only the log and the
-        /// callbacks. When false, it blocks through every retry and throws when rethrowOnAbort is
-        /// set.
+        /// callbacks, whatever rethrowOnAbort says. When false, it blocks through every retry and
+        /// throws when rethrowOnAbort is set.
         /// </summary>
         public static void SendEmailNotificationWithRetry(
             this EMailMessage emailMessage,
@@ -28,6 +28,8 @@ namespace QuavoNia.Core.Email
         {
             if (sendAsync)
             {
+                // Counted before the send starts, so a poll never misses a send in progress.
+                IncrementEmailsBeingSentCount();
                 AsyncFunctions.RunAsync(new Action<CancellationToken>[]
                 {
                     cancellationToken =>
@@ -36,7 +38,7 @@ namespace QuavoNia.Core.Email
                         {
                             emailMessage
                                 .NewMailMessage()
-                                .SendEmailNotificationWithRetry(smtpServer, rethrowOnAbort);
+                                .SendEmailNotificationWithRetry(smtpServer, rethrowOnAbort: true);
                             onAsyncComplete?.Invoke(emailMessage, SendEmailNotificationStatus.Sent);
                         }
                         catch (Exception exception)
@@ -53,7 +55,6 @@ namespace QuavoNia.Core.Email
                         }
                     }
                 });
-                IncrementEmailsBeingSentCount();
             }
             else
                 emailMessage
@@ -63,8 +64,8 @@ namespace QuavoNia.Core.Email
 
         /// <summary>
         /// Only SmtpException is retried. The waits are 5, 10, 20, 30 and 60 s, giving at most 6
-        /// attempts and 125 s of sleep. Any other exception aborts immediately. The message is
-        /// disposed on every path.
+        /// attempts and 125 s of sleep. Any other exception aborts immediately. The message and
+        /// the client are disposed on every path.
         /// </summary>
         private static void SendEmailNotificationWithRetry(this MailMessage mailMessage, SmtpServer smtpServer,
             bool rethrowOnAbort)
@@ -124,6 +125,7 @@ namespace QuavoNia.Core.Email
             finally
             {
                 mailMessage.Dispose();
+                smtpClient.Dispose();
             }
         }
 

@@ -105,8 +105,8 @@ namespace QuavoNia.Core.FileSystem
         private static string _keyChainStorePath = string.Empty;
 
         [Pure]
-        private static string GetKeyChainStorePath() => FolderFunctions.FolderExists(_keyChainStorePath)
-            ? _keyChainStorePath
+        private static string GetKeyChainStorePath() => !string.IsNullOrWhiteSpace(_keyChainStorePath)
+            ? _keyChainStorePath.EnsureFolderExists()
             : System.IO.Path.Combine(FolderFunctions.ApplicationRootPath(), "key-chain").EnsureFolderExists();
     }
 }

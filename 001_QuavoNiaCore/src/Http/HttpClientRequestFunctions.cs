@@ -75,9 +75,9 @@ namespace QuavoNia.Core.Http
                                 throw new Exception("Http request failed after retry.", e);
                             }
 
-                            // DoDelay blocks the thread with Thread.Sleep and returns the
-                            // remaining delays.
-                            retryDelayHead = retryDelayHead.DoDelay(e);
+                            // DoDelay waits without blocking the thread, ends early on cancellation
+                            // and returns the remaining delays.
+                            retryDelayHead = await retryDelayHead.DoDelay(e, httpClientRequestContext.CancellationToken);
                             "Retrying after exception...".LogInfo();
                             httpClientRequestContext.RequestException = null;
                             break;
@@ -113,10 +113,10 @@ namespace QuavoNia.Core.Http
         static bool EndOfDelayReached(this FunctionalList<int> retryDelayHead) =>
             retryDelayHead.IsEmpty;
 
-        static FunctionalList<int> DoDelay(this FunctionalList<int> retryDelayHead, Exception e)
+        static async Task<FunctionalList<int>> DoDelay(this FunctionalList<int> retryDelayHead, Exception e, CancellationToken cancellationToken)
         {
             $"Retry after exception {e.Message}. Waiting {retryDelayHead.Head} seconds.".LogInfo();
-            Thread.Sleep(TimeSpan.FromSeconds(retryDelayHead.Head));
+            await Task.Delay(TimeSpan.FromSeconds(retryDelayHead.Head), cancellationToken).ContinueWith(_ => { });
             return retryDelayHead.Tail;
         }
 

@@ -17,6 +17,7 @@ namespace QuavoNia.Core.Lists
                 return default(T);
 
             var enumerator = enumerable.GetEnumerator();
+            using var disposableEnumerator = enumerator as IDisposable;
 
             while (enumerator.MoveNext())
             {
@@ -63,6 +64,7 @@ namespace QuavoNia.Core.Lists
                 return;
 
             var enumerator = enumerable.GetEnumerator();
+            using var disposableEnumerator = enumerator as IDisposable;
 
             while (enumerator.MoveNext())
                 if (fn((T)enumerator.Current) == IterBreakOption.Break)

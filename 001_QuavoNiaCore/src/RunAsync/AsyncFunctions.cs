@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using QuavoNia.Core.Lists;
@@ -12,8 +13,8 @@ namespace QuavoNia.Core.RunAsync
 		/// <summary>
 		/// Tasks are grouped by tag; a bag is created on first use and never removed.
 		/// </summary>
-		private static readonly ConcurrentDictionary<string, ConcurrentBag<Task>> TaskCollections =
-			new ConcurrentDictionary<string, ConcurrentBag<Task>>();
+		private static readonly ConcurrentDictionary<string, ConcurrentDictionary<Task, bool>> TaskCollections =
+			new ConcurrentDictionary<string, ConcurrentDictionary<Task, bool>>();
 
 		public static bool NoTaskRunning(string tag = "default") => tag.GetConcurrentTaskBag().Count < 1;
 		public static int RunningTaskCount(string tag = "default") => tag.GetConcurrentTaskBag().Count;
@@ -48,12 +49,10 @@ namespace QuavoNia.Core.RunAsync
 			asyncActions.Iter<Action<CancellationToken>>(action =>
 			{
 				var task = Task.Run(() => action(cancellationToken), cancellationToken);
-				// Completion takes some task out of the bag, not necessarily this one; counts stay
-				// right but bag contents may not.
-				task.GetAwaiter().OnCompleted(() => RemoveTaskFromListOfRunningTasks(tag));
-				// Added after the continuation is attached, so a fast task may try to remove
-				// before this add and leave a stale entry.
-				tag.GetConcurrentTaskBag().Add(task);
+				// Added before the continuation is attached, so a fast task is always there to be
+				// removed; completion takes out this task only.
+				tag.GetConcurrentTaskBag().TryAdd(task, true);
+				task.GetAwaiter().OnCompleted(() => RemoveTaskFromListOfRunningTasks(tag, task));
 			});
 			return cancellationToken;
 		}
@@ -66,14 +65,14 @@ namespace QuavoNia.Core.RunAsync
 			asyncActions.Iter<Action<CancellationToken>>(action =>
 			{
 				var task = Task.Run(() => action(cancellationToken), cancellationToken);
+				tag.GetConcurrentTaskBag().TryAdd(task, true);
 				task.GetAwaiter().OnCompleted(() =>
 				{
 					// The callback runs before the task leaves the bag, so it still sees itself
 					// counted.
 					onComplete?.Invoke(task);
-					RemoveTaskFromListOfRunningTasks(tag);
+					RemoveTaskFromListOfRunningTasks(tag, task);
 				});
-				tag.GetConcurrentTaskBag().Add(task);
 			});
 			return cancellationToken;
 		}
@@ -82,16 +81,16 @@ namespace QuavoNia.Core.RunAsync
 		{
 			// Waits only on a snapshot; tasks started afterwards under the same tag are not
 			// awaited.
-			Task.WaitAll(tag.GetConcurrentTaskBag().ToArray());
+			Task.WaitAll(tag.GetConcurrentTaskBag().Keys.ToArray());
 		}
 
 		
-		private static ConcurrentBag<Task> GetConcurrentTaskBag(this string tag)
+		private static ConcurrentDictionary<Task, bool> GetConcurrentTaskBag(this string tag)
 		{
-			ConcurrentBag<Task> taskCollection = null;
+			ConcurrentDictionary<Task, bool> taskCollection = null;
 			if (!TaskCollections.TryGetValue(tag, out taskCollection))
 			{
-				taskCollection = new ConcurrentBag<Task>();
+				taskCollection = new ConcurrentDictionary<Task, bool>();
 				// Another thread may have added the bag first; then its bag is used instead.
 				if (!TaskCollections.TryAdd(tag, taskCollection))
 					TaskCollections.TryGetValue(tag, out taskCollection);
@@ -99,10 +98,10 @@ namespace QuavoNia.Core.RunAsync
 			return taskCollection;
 		}
 
-		private static void RemoveTaskFromListOfRunningTasks(string tag)
+		private static void RemoveTaskFromListOfRunningTasks(string tag, Task task)
 		{
 			if (NoTaskRunning(tag)) return;
-			tag.GetConcurrentTaskBag().TryTake(out Task _);
+			tag.GetConcurrentTaskBag().TryRemove(task, out bool _);
 		}
 
 		

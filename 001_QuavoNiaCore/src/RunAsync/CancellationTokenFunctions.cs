@@ -6,13 +6,17 @@ namespace QuavoNia.Core.RunAsync
     {
         private static CancellationToken _cancellationToken;
         private static CancellationTokenSource _cancellationTokenSource;
+        private static readonly object Lock = new object();
 
         public static CancellationToken GetCancellationToken()
         {
-            if (_cancellationTokenSource == null || _cancellationToken.IsCancellationRequested)
-                CreateCancellationToken();
+            lock (Lock)
+            {
+                if (_cancellationTokenSource == null || _cancellationToken.IsCancellationRequested)
+                    CreateCancellationToken();
 
-            return _cancellationToken;
+                return _cancellationToken;
+            }
         }
 
         private static void CreateCancellationToken()

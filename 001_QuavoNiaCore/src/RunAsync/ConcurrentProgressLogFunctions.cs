@@ -7,9 +7,9 @@ namespace QuavoNia.Core.RunAsync
 	public static class ConcurrentProgressLogFunctions
 	{
 		/// <summary>
-		/// A bag does not keep insertion order, so entries may come back in any order.
+		/// Backed by a queue, so entries come back in the order they were added.
 		/// </summary>
-		private static readonly ConcurrentBag<string> Log = new ConcurrentBag<string>();
+		private static readonly BlockingCollection<string> Log = new BlockingCollection<string>();
 		
 		public static void LogConcurrentProgress(this string message)
 		{
@@ -62,7 +62,7 @@ namespace QuavoNia.Core.RunAsync
 				processLogEntry(GetLogEntry());
 		}
 
-		public static bool HasLogEntries() => !Log.IsEmpty;
+		public static bool HasLogEntries() => Log.Count > 0;
 
 		public static string GetLogEntry() => Log.TryTake(out var value) ? value : string.Empty;
 	}

@@ -6,10 +6,10 @@ namespace QuavoNia.Core.Strings
 	public static class StringConversionFunctions
 	{
 		/// <summary>
-		/// Substring match, so "1", "10", "none" (contains "on") and "untrue" all count as true.
+		/// Whole-word match, so only "yes", "true", "1" and "on" count as true.
 		/// </summary>
 		public static bool StringAsBool(this string input) =>
-			Regex.IsMatch(input.EmptyIfNull().ToLower(), "(yes)|(true)|(1)|(on)");
+			Regex.IsMatch(input.EmptyIfNull().ToLower(), "^((yes)|(true)|(1)|(on))$");
 
 		/// <summary>
 		/// Parses with the current culture; unparseable or null input gives 0, indistinguishable

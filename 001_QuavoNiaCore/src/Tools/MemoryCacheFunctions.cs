@@ -23,10 +23,9 @@ namespace QuavoNia.Core.Tools
 			this string keyName, Func<object> onNotInCache,
 			Func<object, bool> fnMustAddToCache = null, int expirySeconds = 3600, CacheExpiryPolicy cacheExpiryPolicy = CacheExpiryPolicy.Sliding)
 		{
-			// Contains and the later fetch are separate calls, so an entry expiring in between
-			// would fail the read.
-			if (HasValueInCache(keyName))
-				return ((CacheItem) GetValueFromCache(keyName)).Value;
+			// One fetch, so an entry expiring in between a check and the read cannot fail it.
+			if (GetValueFromCache(keyName) is CacheItem cacheItem)
+				return cacheItem.Value;
 			
 			var value = onNotInCache();
 			// Without a predicate every non-null value is cached; with one, only values it

@@ -89,9 +89,11 @@ namespace QuavoNia.Core.Tools
             try
             {
                 var memoryStream = new MemoryStream(data);
-                var cryptoStream = new CryptoStream(memoryStream, CryptoServiceProvider().CreateDecryptor(CryptoServiceProvider().Key, CryptoServiceProvider().IV), CryptoStreamMode.Read);
+                using var cryptoStream = new CryptoStream(memoryStream, CryptoServiceProvider().CreateDecryptor(CryptoServiceProvider().Key, CryptoServiceProvider().IV), CryptoStreamMode.Read);
                 var dataBuf = new byte[length];
-                cryptoStream.Read(dataBuf, 0, dataBuf.Length);
+                // A single Read may return only part of the plaintext, so it reads until the end.
+                int read = 0, count;
+                while ((count = cryptoStream.Read(dataBuf, read, dataBuf.Length - read)) > 0) read += count;
                 return dataBuf;
             }
             catch (CryptographicException e)

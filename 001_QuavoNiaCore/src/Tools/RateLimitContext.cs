@@ -13,7 +13,8 @@ namespace QuavoNia.Core.Tools
         private readonly TimeSpan _windowSizeSeconds;
 
         private bool MaxExecutionsExceeded => _executionCount >= _maxExecutions;
-        private double SecondsSinceLastThrottle => (ClockFunctions.TimeOfDayUtc() - _lastThrottled).TotalSeconds;
+        // Taken modulo a day, so a window that spans midnight UTC does not give a negative time.
+        private double SecondsSinceLastThrottle => (ClockFunctions.TimeOfDayUtc() - _lastThrottled + TimeSpan.FromDays(1)).TotalSeconds % TimeSpan.FromDays(1).TotalSeconds;
 
         public RateLimitContext(int maxExecutions, int windowSizeSeconds, int throttlePeriodSeconds)
         {

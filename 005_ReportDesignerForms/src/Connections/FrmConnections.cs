@@ -45,7 +45,12 @@ namespace ReportDesigner.Forms.Connections
 
         private void btnSetUserCredentials_Click(object sender, EventArgs e)
         {
-            EditConnection(GetFocusedConnectionDescriptor());
+            var descriptor = GetFocusedConnectionDescriptor();
+            // Nothing is focused when the grid is empty, and a null would add a connection.
+            if (descriptor == null)
+                return;
+
+            EditConnection(descriptor);
         }
 
         private void btnAdd_Click(object sender, EventArgs e)

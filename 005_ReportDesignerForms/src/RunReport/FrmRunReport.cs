@@ -108,8 +108,8 @@ namespace ReportDesigner.Forms.RunReport
                 SaveReportOptions();
                 _runReportDescriptor.LogInfo("Run report");
 
-                // Errors passed to the callback are shown to the user. Exceptions thrown out of
-                // the call are only logged below, and then no completion message appears.
+                // Errors passed to the callback are shown to the user, and so are exceptions thrown
+                // out of the call, which are also logged below.
                 _runReportDescriptor.ExecuteRunReportDescriptor(true, error => error.ShowErrorMessage());
                 _runReportDescriptor.LogInfo("SUCCESS");
 
@@ -119,6 +119,7 @@ namespace ReportDesigner.Forms.RunReport
             {
                 exception.LogException();
                 _runReportDescriptor.LogInfo("FAILED. See error log.");
+                exception.ShowErrorMessage();
             }
             finally
             {

@@ -79,8 +79,9 @@ namespace ReportService.LocalDataAccess.ReportDataServices
           // other key saves but later fails to load.
           descriptorFromDatabase.DatabaseType = sqlConnection.ProviderKey;
           // Null credentials stay null, which keeps an empty user name meaning Windows
-          // authentication on load.
-          descriptorFromDatabase.Password = sqlConnectionParameters.Password?.EncryptString();
+          // authentication on load. Without saveCredentials the password is not stored; the user
+          // name stays, as it decides the authentication type on load.
+          descriptorFromDatabase.Password = saveCredentials ? sqlConnectionParameters.Password?.EncryptString() : null;
           descriptorFromDatabase.ServerName = sqlConnectionParameters.ServerName;
           descriptorFromDatabase.UserName = sqlConnectionParameters.UserName?.EncryptString();
 

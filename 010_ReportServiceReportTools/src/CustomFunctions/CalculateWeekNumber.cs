@@ -27,9 +27,10 @@ namespace ReportService.ReportTools.CustomFunctions
         
         public string Format(System.Type providerType, params string[] operands)
         {
-            // Subtracts one on Sundays so Sunday counts with the preceding Monday-based week,
+            // Subtracts one on Sundays so Sunday counts with the preceding Monday-based week, and
+            // adds one in years whose January 1 is a Sunday, as that day is a week of its own,
             // matching Evaluate.
-            return $"\r\ndatepart(ww, {operands[0]}) - \r\n\t\tcase \r\n\t\twhen datename(dw, {operands[0]}) = 'Sunday'\r\n\t\t\tthen 1\r\n\t\t\telse 0\r\n\t\t\tend\r\n";
+            return $"\r\ndatepart(ww, {operands[0]}) - \r\n\t\tcase \r\n\t\twhen datename(dw, {operands[0]}) = 'Sunday'\r\n\t\t\tthen 1\r\n\t\t\telse 0\r\n\t\t\tend\r\n + \r\n\t\tcase \r\n\t\twhen datename(dw, dateadd(year, datediff(year, 0, {operands[0]}), 0)) = 'Sunday'\r\n\t\t\tthen 1\r\n\t\t\telse 0\r\n\t\t\tend\r\n";
         }
         public bool IsValidOperandCount(int count) => count == 1;
         public bool IsValidOperandType(int operandIndex, int operandCount, System.Type type) => type == typeof(System.DateTime);

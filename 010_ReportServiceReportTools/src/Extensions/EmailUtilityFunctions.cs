@@ -50,7 +50,7 @@ namespace ReportService.ReportTools.Extensions
 		/// </summary>
 		static string GetDisplayName(string displayName) => IsDistributionList(displayName) ? GetDistributionListName(displayName).FirstLetterToUpper() + " list" : displayName;
 
-		static bool IsDistributionList(string emailAddress) => emailAddress.StartsWith("#");
+		static bool IsDistributionList(string emailAddress) => emailAddress.EmptyIfNull().StartsWith("#");
 		static string GetDistributionListName(string emailAddress)
 		{
 			// Turns "#sales" into "#=sales" so the key/value parser returns "sales" as the value.

@@ -49,16 +49,17 @@ namespace ReportService.ReportTools.Layout
 
 		public static XtraReport LoadReport(int reportDesignLayoutId, LocalDbContext context)
 		{
-			// A blank report is returned for a non-positive ID or missing layout, so callers never
-			// get null from this overload.
+			// A blank report is returned for a non-positive ID, and null for a missing layout, which
+			// TryLoadReport reports as not found.
 			var report = new XtraReport();
 			if (reportDesignLayoutId <= 0) return report;
 			
 			var reportDesignLayout = context.LoadReportDesignLayout(reportDesignLayoutId);
 						
-			if (reportDesignLayout != null) report.LoadLayout(GetLayout(reportDesignLayout));
+			if (reportDesignLayout == null) return null;
+			report.LoadLayout(GetLayout(reportDesignLayout));
 			
-			// Tag records the requested layout ID even when no layout row was found.
+			// Tag records the layout ID the report was loaded from.
 			report.Tag = reportDesignLayoutId;
 			return report;
 		}	

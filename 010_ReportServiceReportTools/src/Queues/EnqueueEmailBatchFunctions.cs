@@ -28,7 +28,14 @@ namespace ReportService.ReportTools.Queues
             {
                 LoggingFunctions.LogInfo($"START:Processing email batch: {reportDescriptorEmailBatch.BatchId}");
                 reportDescriptorEmailBatch.RunReports()
-                    .Tap(runReportDescriptors => { reportDescriptorEmailBatch.SendEmail(runReportDescriptors); });
+                    .Tap(runReportDescriptors => { reportDescriptorEmailBatch.SendEmail(runReportDescriptors); })
+                    .TapError(error =>
+                    {
+                        // A failed batch is published too, so listeners learn the email was not sent.
+                        var eventArgs = RunReportCompletedArgs.Failed(RunReportActivity.SendEmail, Guid.Empty);
+                        eventArgs.ErrorMessage = error;
+                        EmailBatchCompletedObservable.Publish(reportDescriptorEmailBatch, eventArgs);
+                    });
                 LoggingFunctions.LogInfo($"END:Processing email batch: {reportDescriptorEmailBatch.BatchId}");
             } );
         }

@@ -41,17 +41,22 @@ namespace ReportService.ReportTools.Queues
                         // Entries are loaded into memory before the loop so they can be removed
                         // from the set while iterating.
                         var entries = context.RunReportQueueEntries.ToArray();
-                        foreach (var entry in entries)
+                        try
                         {
-                            EnqueueEntry(entry);
-                            // Removal happens after the entry is handed on; if EnqueueEntry
-                            // throws, the exception leaves the loop before SaveChanges, so earlier
-                            // entries in this batch are not deleted either.
-                            context.RunReportQueueEntries.Remove(entry);
+                            foreach (var entry in entries)
+                            {
+                                // Removed before it is handed on, so an entry that throws is not
+                                // run again on every poll.
+                                context.RunReportQueueEntries.Remove(entry);
+                                EnqueueEntry(entry);
+                            }
                         }
-
-                        // One SaveChanges per poll commits all removals together.
-                        context.SaveChanges();
+                        finally
+                        {
+                            // One SaveChanges per poll commits the removals so far, also when an
+                            // entry throws, so earlier entries are not run again.
+                            context.SaveChanges();
+                        }
                     });
                 });
         }

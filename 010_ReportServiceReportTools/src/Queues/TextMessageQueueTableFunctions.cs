@@ -34,15 +34,22 @@ namespace ReportService.ReportTools.Queues
                         if (!context.TextMessageQueueEntries.Any()) return;
                         // Materialised first so entries can be removed while looping.
                         var entries = context.TextMessageQueueEntries.ToArray();
-                        foreach (var entry in entries)
+                        try
                         {
-                            EnqueueEntry(entry);
-                            // An exception from EnqueueEntry skips SaveChanges, so no entry from
-                            // this poll is deleted.
-                            context.TextMessageQueueEntries.Remove(entry);
+                            foreach (var entry in entries)
+                            {
+                                // Removed before it is handed on, so an entry that throws is not
+                                // run again on every poll.
+                                context.TextMessageQueueEntries.Remove(entry);
+                                EnqueueEntry(entry);
+                            }
                         }
-
-                        context.SaveChanges();
+                        finally
+                        {
+                            // One SaveChanges per poll commits the removals so far, also when an
+                            // entry throws, so earlier entries are not run again.
+                            context.SaveChanges();
+                        }
                     });
                 });
         }

@@ -33,6 +33,9 @@ namespace ReportService.Tests.Library
             Conn.WrapInTransaction(c => c.ExecNonQuery(
                 ("if not exists(select 1 from INFORMATION_SCHEMA.TABLES where TABLE_NAME = 'LibRows') " +
                  "create table LibRows (Id int identity(1,1) not null, Batch nvarchar(40) not null, Name nvarchar(50) not null, Amount int null, constraint PK_LibRows primary key (Id))").NewDataAccessParameters()));
+            Conn.WrapInTransaction(c => c.ExecNonQuery(
+                ("if not exists(select 1 from INFORMATION_SCHEMA.TABLES where TABLE_NAME = 'LibKeyValues') " +
+                 "create table LibKeyValues (KeyName nvarchar(200) not null, KeyValue nvarchar(max) null, constraint PK_LibKeyValues primary key (KeyName))").NewDataAccessParameters()));
         }
 
         private static string NewKey() => "lib-kv-" + Guid.NewGuid().ToString("N");
@@ -87,6 +90,18 @@ namespace ReportService.Tests.Library
         }
 
         [Fact]
+        public void KeyValueManagers_OfTwoTables_EachAnswerWhetherTheirOwnTableHoldsTheKey()
+        {
+            var options = KeyValueManagerFunctions.New("lib", Conn, "SystemOptions");
+            var other = KeyValueManagerFunctions.New("lib-other", Conn, "LibKeyValues");
+            var key = NewKey();
+            other.SetKeyValue(key, "x");
+
+            Assert.False(options.GetKeyNameExists(key));
+            Assert.True(other.GetKeyNameExists(key));
+        }
+
+        [Fact]
         public void WrapInTransaction_CommitsOnSuccess_RollsBackWhenTheActionThrows()
         {
             var batch = Guid.NewGuid().ToString("N");
@@ -99,6 +114,14 @@ namespace ReportService.Tests.Library
                 throw new InvalidOperationException("abort");
             }));
             Assert.Equal("abort", ex.Message);
+
+            // A transaction the server already ended is still closed, keeping the action's exception.
+            var ended = Assert.Throws<InvalidOperationException>(() => Conn.WrapInTransaction(c =>
+            {
+                c.Transaction.Commit();
+                throw new InvalidOperationException("deadlock victim");
+            }));
+            Assert.Equal("deadlock victim", ended.Message);
 
             var names = Conn.WrapInTransaction(c => c.FetchData("select Name from LibRows where Batch = @b".NewDataAccessParameters().AddSqlParameter("@b", batch)))
                 .Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]);

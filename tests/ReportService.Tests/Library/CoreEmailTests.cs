@@ -76,14 +76,14 @@ namespace ReportService.Tests.Library
                 .SetToEmailAddresses("Alice@Example.com; bob@example.com")
                 .SetBody("Line one\nLine two");
 
-        private static (SendEmailNotificationStatus? Status, Exception Error) SendAndWait(EMailMessage message, int port, int seconds)
+        private static (SendEmailNotificationStatus? Status, Exception Error) SendAndWait(EMailMessage message, int port, int seconds, string host = "127.0.0.1", bool rethrowOnAbort = true)
         {
             SendEmailNotificationStatus? status = null;
             Exception error = null;
             var done = new ManualResetEventSlim();
-            message.SendEmailNotificationWithRetry(new SmtpServer("127.0.0.1", port), true,
+            message.SendEmailNotificationWithRetry(new SmtpServer(host, port), true,
                 ex => error = ex,
-                (_, s) => { status = s; done.Set(); });
+                (_, s) => { status = s; done.Set(); }, rethrowOnAbort);
             done.Wait(TimeSpan.FromSeconds(seconds));
             return (status, error);
         }
@@ -132,6 +132,16 @@ namespace ReportService.Tests.Library
         }
 
         [Fact]
+        public void SendWithRetry_FatalErrorWithoutRethrow_StillReportsFailed()
+        {
+            // A blank server name is a fatal error, given up at once.
+            var (status, error) = SendAndWait(NewNotification("No host " + Guid.NewGuid()), 25, 30, host: " ", rethrowOnAbort: false);
+
+            Assert.Equal(SendEmailNotificationStatus.Failed, status);
+            Assert.IsType<InvalidOperationException>(error);
+        }
+
+        [Fact]
         public void NewMailMessage_MapsAddressesBodyViewsAndSkipsMissingFiles()
         {
             var mail = NewNotification("Weekly")
@@ -147,6 +157,8 @@ namespace ReportService.Tests.Library
             Assert.Empty(mail.CC);
             Assert.Equal("desk@example.com", mail.ReplyToList.Single().Address);
             Assert.Empty(mail.Attachments);
+            // The HTML view comes last, as the one mail clients prefer.
+            Assert.Equal(new[] { "text/plain", "text/html" }, mail.AlternateViews.Select(v => v.ContentType.MediaType));
             var views = mail.AlternateViews.ToDictionary(v => v.ContentType.MediaType, v => new StreamReader(v.ContentStream).ReadToEnd());
             Assert.Equal("Line one<br/>Line two", views["text/html"]);
             Assert.Equal("plain text", views["text/plain"]);

@@ -50,6 +50,21 @@ namespace ReportService.Tests.Library
         }
 
         [Fact]
+        public void KeyChain_StorePathNotYetCreated_KeysAreStoredAndLoadedThere()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "lib-key-chain-" + Guid.NewGuid().ToString("N"));
+            folder.SetKeyChainStorePath();
+            var created = new DateTime(2026, 3, 4, 5, 6, 7);
+
+            new KeyChainData { KeyName = "signing", Key = new byte[] { 7, 8, 9 }, KeyCreatedDateTime = created }.StoreKey();
+            var loaded = "signing".LoadKeyFromKeyChain();
+
+            Assert.True(File.Exists(Path.Combine(folder, "signing")));
+            Assert.Equal(new byte[] { 7, 8, 9 }, loaded.Key);
+            Assert.Equal(created, loaded.KeyCreatedDateTime);
+        }
+
+        [Fact]
         public void KeyValueFile_SkipsCommentsAndBlanks_TrimsAndLowerCasesKeys_KeepsEqualsInValues()
         {
             var file = Path.Combine(_folder, "system-options.txt");

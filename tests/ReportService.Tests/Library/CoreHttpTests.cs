@@ -151,6 +151,22 @@ namespace ReportService.Tests.Library
             }
         }
 
+        [Fact]
+        public async Task ExecuteHttpRequest_CancelledWhileWaitingToRetry_ReturnsAtOnce()
+        {
+            using (var cancellation = new System.Threading.CancellationTokenSource())
+            {
+                var context = NewContext($"http://127.0.0.1:{TestEnvironment.FreePort()}/", new[] { 60 });
+                context.CancellationToken = cancellation.Token;
+                cancellation.CancelAfter(1000);
+                var watch = Stopwatch.StartNew();
+
+                await context.ExecuteHttpRequest();
+
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), watch.Elapsed.ToString());
+            }
+        }
+
         [Theory]
         [InlineData(null, "Http request failed after retry.")]
         [InlineData(ExceptionRetryMode.Throw, "Http request failed.")]

@@ -3,10 +3,12 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using CSharpFunctionalExtensions;
+using QuavoNia.Core.Aggregate;
 using QuavoNia.Core.BackgroundServices;
 using QuavoNia.Core.Encryption;
 using QuavoNia.Core.ExceptionHandling;
 using QuavoNia.Core.Lists;
+using QuavoNia.Core.RunAsync;
 using QuavoNia.Core.Tools;
 using ReportService.Utilities.Extensions;
 using Xunit;
@@ -154,7 +156,65 @@ namespace ReportService.Tests.Library
                 var stoppedAt = runs;
                 Thread.Sleep(1500);
                 Assert.InRange(runs, stoppedAt, stoppedAt + 1);
+
+                // A stop that comes while the action runs is not undone when the action ends.
+                var slowRuns = 0;
+                using (var running = new ManualResetEventSlim())
+                {
+                    service.Start(1, () => { Interlocked.Increment(ref slowRuns); running.Set(); Thread.Sleep(500); });
+                    Assert.True(running.Wait(5000));
+                    service.Stop();
+                    Thread.Sleep(2000);
+                    Assert.Equal(1, slowRuns);
+                }
             }
+        }
+
+        private sealed class Sum : ICombinable
+        {
+            public readonly int Value;
+            public Sum(int value) => Value = value;
+            public ICombinable CombineWith(ICombinable item) => new Sum(Value + ((Sum)item).Value);
+        }
+
+        [Fact]
+        public void AggregateTotal_CombinesTheItemsWithTheIdentity_AndLeavesTheItemsAsGiven()
+        {
+            var aggregate = new QuavoNia.Core.Aggregate.Aggregate(new Sum(0), new System.Collections.Generic.List<ICombinable> { new Sum(2), new Sum(3) });
+
+            Assert.Equal(5, ((Sum)aggregate.Total()).Value);
+            Assert.Equal(5, ((Sum)aggregate.Total()).Value);
+            Assert.Equal(2, aggregate.Items.Count);
+        }
+
+        [Fact]
+        public void AsyncFunctionsWaitAll_WaitsForTheTaskStillRunning_AfterAnotherOfTheTagEnded()
+        {
+            var tag = "lib-tag-" + Guid.NewGuid().ToString("N");
+            var slowDone = false;
+            new Action<CancellationToken>[]
+            {
+                _ => { Thread.Sleep(1500); slowDone = true; },
+                _ => { }
+            }.RunAsync(tag);
+            Thread.Sleep(500);
+
+            tag.WaitAll();
+
+            Assert.True(slowDone);
+            Assert.True(TestEnvironment.WaitFor(() => AsyncFunctions.NoTaskRunning(tag), 5));
+        }
+
+        [Fact]
+        public void ConcurrentProgressLog_FlushesTheEntriesInTheOrderLogged()
+        {
+            var marker = "lib-progress-" + Guid.NewGuid().ToString("N");
+            for (var i = 0; i < 5; i++) (marker + i).LogConcurrentProgress();
+            var flushed = new System.Collections.Generic.List<string>();
+
+            ConcurrentProgressLogFunctions.FlushLog(entry => { if (entry.Contains(marker)) flushed.Add(entry.Substring(entry.IndexOf(marker))); });
+
+            Assert.Equal(new[] { marker + 0, marker + 1, marker + 2, marker + 3, marker + 4 }, flushed);
         }
 
         [Fact]

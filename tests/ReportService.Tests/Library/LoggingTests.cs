@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using QuavoNia.Log4Net.Logging;
 using QuavoNia.Core.Logging;
 using Xunit;
 
@@ -29,6 +31,20 @@ namespace ReportService.Tests.Library
             Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.ReadLog().Contains(marker), 10));
             var line = Array.Find(TestEnvironment.ReadLog().Split('\n'), l => l.Contains(marker));
             Assert.StartsWith($"[{level,-5}]", line);
+        }
+
+        [Fact]
+        public void NewLoggerContext_ForTwoClasses_AddsItsConsoleAndFileAppendersOnce()
+        {
+            "lib-log-appenders".LogDebug(); // the tests' own binding is configured first
+            var root = ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).Root;
+            var folder = Path.Combine(Path.GetTempPath(), "lib-log-" + Guid.NewGuid().ToString("N"));
+            var appenders = root.Appenders.Count;
+
+            Log4NetLoggingFactory.NewLoggerContext(folder, "contexts-log.txt", "First");
+            Log4NetLoggingFactory.NewLoggerContext(folder, "contexts-log.txt", "Second");
+
+            Assert.Equal(appenders + 2, root.Appenders.Count);
         }
     }
 }

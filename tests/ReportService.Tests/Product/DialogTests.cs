@@ -62,6 +62,12 @@ namespace ReportService.Tests.Product
             Assert.Equal("secret", stored.Password.DecryptString());
             var listed = (MsSqlConnectionParameters)service.GetConnections().Single(a => a.Name == name).ConnectionParameters;
             Assert.Equal(("db-server", "reader", MsSqlAuthorizationType.SqlServer), (listed.ServerName, listed.UserName, listed.AuthorizationType));
+
+            // Saved without credentials, the password is dropped and the SQL login kept.
+            service.SaveConnection(name, new SqlDataConnection(name, new MsSqlConnectionParameters("db-server", "sales2", "reader", "secret", MsSqlAuthorizationType.SqlServer)), false);
+            stored = LocalDbContextFunctions.WrapInLocalDbContext(context => context.ReportSqlDataConnectionDescriptors.Single(a => a.ConnectionName == name));
+            Assert.Null(stored.Password);
+            Assert.Equal("reader", stored.UserName.DecryptString());
         }
 
         [Theory]

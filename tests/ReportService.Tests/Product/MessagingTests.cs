@@ -69,10 +69,28 @@ namespace ReportService.Tests.Product
         }
 
         [Fact]
+        public void TelegramSendThatTheApiRefusesIsPublishedAsATelegramFailure()
+        {
+            KeyValueFunctions.SetKeyValue("telegram-notification-distribution-list-refused", "refused-config");
+            KeyValueFunctions.SetKeyValue("telegram-notification-config-refused-config", "{\"BotApiTokenSlug\":\"tests\",\"ChannelIdSlug\":\"refused\",\"MessageTextType\":\"PlainText\"}");
+            KeyValueFunctions.SetKeyValue("telegram-channel-id-refused", "@refused_channel");
+            // The Bot API refuses a message without text.
+            var descriptor = new TextMessageDescriptor { SendToTelegramChannel = true, TelegramDistributionList = "#refused", Message = "" };
+            var published = Published(descriptor);
+
+            descriptor.ExecuteTextMessageDescriptor();
+
+            var failed = published.Single();
+            Assert.Equal((SendTextMessageActivity.Telegram, SendTextMessageOutcome.Failed), (failed.SendTextMessageActivity, failed.SendTextMessageOutcome));
+            Assert.Contains("message text is empty", failed.ErrorMessage);
+        }
+
+        [Fact]
         public void EmailedTextMessageReachesTheExpandedListWithTheDefaultSubject()
         {
             var text = "Disk almost full " + Guid.NewGuid().ToString("N");
-            var descriptor = new TextMessageDescriptor { SendEmail = true, Message = text, EmailOutput = { To = { new EmailAddressDescriptor { EmailAddress = "#tests" } } } };
+            // A list named without a display name, as a request may send it.
+            var descriptor = new TextMessageDescriptor { SendEmail = true, Message = text, EmailOutput = { To = { new EmailAddressDescriptor { DisplayName = null, EmailAddress = "#tests" } } } };
             var published = Published(descriptor);
 
             descriptor.ExecuteTextMessageDescriptor();

@@ -52,16 +52,18 @@ namespace ReportService.Tests.Product
             Assert.Contains($"{descriptor.RequestId}:Report {descriptor.ReportSlug}: Sent to printer: Office", TestEnvironment.ReadLog());
         }
 
-        [Fact]
-        public void UnknownReportSlugFailsTheRunWithTheCodesMessage()
+        [Theory]
+        [InlineData("no-such-report", "Cannot find report ID for report slug 'no-such-report'. Add report-id-no-such-report key")]
+        [InlineData("987654321", "Report (ID:987654321) layout not found.")]
+        public void UnknownReportSlugFailsTheRunWithTheCodesMessage(string slug, string expected)
         {
-            var descriptor = new RunReportDescriptor { ReportSlug = "no-such-report" };
+            var descriptor = new RunReportDescriptor { ReportSlug = slug };
             var published = Published(descriptor);
             string failure = null;
 
             descriptor.ExecuteRunReportDescriptor(onFailure: message => failure = message);
 
-            Assert.StartsWith("Cannot find report ID for report slug 'no-such-report'. Add report-id-no-such-report key", failure);
+            Assert.StartsWith(expected, failure);
             Assert.Equal(RunReportOutcome.Failed, published.Single().RunReportOutcome);
         }
 
@@ -120,7 +122,8 @@ namespace ReportService.Tests.Product
                 EmailOutputDescriptor = { To = { new EmailAddressDescriptor { EmailAddress = "ops@example.com" } } }
             };
 
-            Assert.Null(RunBatch(batch));
+            var completed = RunBatch(batch);
+            Assert.Equal((RunReportOutcome.Failed, "Cannot send email"), (completed.RunReportOutcome, completed.ErrorMessage));
             Assert.Contains($"Can not send email: Batch Id:{batch.BatchId}", TestEnvironment.ReadLog());
         }
 

@@ -52,6 +52,7 @@ namespace QuavoNia.Core.FiniteStateMachine.FlowFiniteStateMachine
         {
             return obj is FlowHandler flowHandler &&
                    EqualityComparer<FlowState>.Default.Equals(FlowState, flowHandler.FlowState) &&
+                   EqualityComparer<FlowEvent>.Default.Equals(FlowEvent, flowHandler.FlowEvent) &&
                    HandlerType == flowHandler.HandlerType;
         }
 
@@ -63,6 +64,7 @@ namespace QuavoNia.Core.FiniteStateMachine.FlowFiniteStateMachine
         {
             var hashCode = -3764863;
             hashCode = hashCode * -1521134295 + EqualityComparer<FlowState>.Default.GetHashCode(FlowState);
+            hashCode = hashCode * -1521134295 + EqualityComparer<FlowEvent>.Default.GetHashCode(FlowEvent);
             hashCode = hashCode * -1521134295 + HandlerType.GetHashCode();
             return hashCode;
         }
