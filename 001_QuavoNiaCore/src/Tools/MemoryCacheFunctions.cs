@@ -73,9 +73,6 @@ namespace QuavoNia.Core.Tools
 		}
 
 
-		private static bool HasValueInCache(this string keyName) => 
-			MemoryCache.Contains(keyName);
-
 		private static object GetValueFromCache(this string keyName) =>
 			MemoryCache.GetCacheItem(keyName);
 
