@@ -40,7 +40,7 @@ namespace ReportService.Tools.ReportPlugin
                 // Every exported type implementing T is created through its parameterless
                 // constructor; one failing constructor drops the whole library.
                 return
-                    LoadAssembly<T>(libraryFileName)?
+                    LoadAssembly(libraryFileName)?
                         .GetExportedTypes()
                         .Where(t => t.FindInterfaces((type, criteria) => type == typeof(T), null).Any())
                         .Select(t => (T)Activator.CreateInstance(t))
@@ -56,7 +56,7 @@ namespace ReportService.Tools.ReportPlugin
         }
 
 
-        private static Assembly LoadAssembly<T>(string libraryFileName) => Assembly.LoadFrom(libraryFileName);
+        private static Assembly LoadAssembly(string libraryFileName) => Assembly.LoadFrom(libraryFileName);
     }
 
 }
