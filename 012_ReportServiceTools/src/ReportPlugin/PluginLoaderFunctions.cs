@@ -21,7 +21,6 @@ namespace ReportService.Tools.ReportPlugin
         private static T[] LoadPlugins<T>() =>
             GetPluginLibraryNames()
                 .SelectMany(LoadFromAssembly<T>)
-                .ToArray()
                 .Where(a => a != null)
                 .ToArray();
 
