@@ -9,7 +9,7 @@ namespace ReportService.Utilities.Extensions
     public static class AsyncToolFunctions
     {
         /// <summary>
-        ///     Run an async synchronously, producing no return value. The async must be 'normal' and capable of finishing
+        ///     Run an async in the background, producing no return value. The async must be 'normal' and capable of finishing
         ///     without calling back after its finished.
         /// </summary>
         public static void RunAsync(Action<CancellationToken> asyncAction)
