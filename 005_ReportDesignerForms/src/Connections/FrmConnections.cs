@@ -35,10 +35,10 @@ namespace ReportDesigner.Forms.Connections
         {
             // This rebinds the grid to a freshly read array, dropping any rows that were changed
             // in memory.
-            gcMain.DataSource = LoadReportLayouts();
+            gcMain.DataSource = LoadConnectionDescriptors();
         }
 
-        private static ReportSqlDataConnectionDescriptor[] LoadReportLayouts() =>
+        private static ReportSqlDataConnectionDescriptor[] LoadConnectionDescriptors() =>
             ReportExceptionHandlerFunctions
                .WrapInExceptionHandler(() => LocalDbContextFunctions
                                             .WrapInLocalDbContext(context => context.ReportSqlDataConnectionDescriptors.ToArray(), ""));
