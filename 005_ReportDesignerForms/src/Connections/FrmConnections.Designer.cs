@@ -94,7 +94,7 @@ namespace ReportDesigner.Forms.Connections
             btnEdit.Size = new System.Drawing.Size(77, 23);
             btnEdit.TabIndex = 1;
             btnEdit.Text = "Edit";
-            btnEdit.Click += btnSetUserCredentials_Click;
+            btnEdit.Click += btnEdit_Click;
             // 
             // btnAdd
             // 

@@ -43,7 +43,7 @@ namespace ReportDesigner.Forms.Connections
                .WrapInExceptionHandler(() => LocalDbContextFunctions
                                             .WrapInLocalDbContext(context => context.ReportSqlDataConnectionDescriptors.ToArray(), ""));
 
-        private void btnSetUserCredentials_Click(object sender, EventArgs e)
+        private void btnEdit_Click(object sender, EventArgs e)
         {
             var descriptor = GetFocusedConnectionDescriptor();
             // Nothing is focused when the grid is empty, and a null would add a connection.
