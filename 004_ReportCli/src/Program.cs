@@ -80,7 +80,7 @@ namespace ReportCli
 
         private static void RunReport(string[] args)
         {
-            int runConfigId = ArgumentFunctions.GetRunConfigConfigurationId(args);
+            int runConfigId = ArgumentFunctions.GetRunConfigId(args);
 
             // A missing or non-numeric id is expected to convert to zero or less and skip the
             // report.
