@@ -8,12 +8,12 @@ namespace ReportService.ReportTools.RunReport
 {
 	public static class EmailBatchCompletedObservable
 	{
-		private static IObservable<System.Reactive.EventPattern<RunReportCompletedArgs>> _runReportCompletedEventObservable;
+		private static IObservable<System.Reactive.EventPattern<RunReportCompletedArgs>> _emailBatchCompletedEventObservable;
 		private static event EventHandler<RunReportCompletedArgs> EmailBatchCompletedEvent;
 
 		public static IObservable<System.Reactive.EventPattern<RunReportCompletedArgs>> GetObservable() =>
-			_runReportCompletedEventObservable ??
-			(_runReportCompletedEventObservable =
+			_emailBatchCompletedEventObservable ??
+			(_emailBatchCompletedEventObservable =
 				Observable.FromEventPattern<RunReportCompletedArgs>(
 					ev => EmailBatchCompletedEvent += ev,
 					ev => EmailBatchCompletedEvent -= ev));
