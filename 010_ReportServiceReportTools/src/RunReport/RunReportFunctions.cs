@@ -26,15 +26,15 @@ namespace ReportService.ReportTools.RunReport
         {
             return LocalDataAccess.DataAccess.LocalDbContextFunctions.WrapInLocalDbContext(context =>
             {
-                var reportDescriptor = context.RunReportConfigurations.FirstOrDefault(a => a.Id == configurationId);
+                var configuration = context.RunReportConfigurations.FirstOrDefault(a => a.Id == configurationId);
                 // Throws instead of returning null so the caller sees which configuration id was
                 // missing.
-                if (reportDescriptor == null)
+                if (configuration == null)
                     throw new Exception(
                         $"Could not find report configuration for configuration Id {configurationId}");
 
                 // Settings hold a serialized RunReportDescriptor.
-                return reportDescriptor.Settings.Deserialize();
+                return configuration.Settings.Deserialize();
             });
         }
         
