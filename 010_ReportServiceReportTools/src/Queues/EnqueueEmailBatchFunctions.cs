@@ -70,12 +70,12 @@ namespace ReportService.ReportTools.Queues
                 var requestIds = runReportDescriptors.Select(b => b.RequestId).ToArray();
                 
                 // The subscription must exist before enqueueing, or fast reports could publish
-                // their SaveReport event before it is heard.
+                // their SaveToFile event before it is heard.
                 subscription = RunReportCompletedObservable.GetObservable()
                     .Where(a => requestIds.Contains(((RunReportDescriptor) a.Sender).RequestId) && a.EventArgs.RunReportActivity == RunReportActivity.SaveToFile)
                     .Subscribe(p =>
                     {
-                        // Counts one down per SaveReport event, success or failure; the wait below
+                        // Counts one down per SaveToFile event, success or failure; the wait below
                         // needs exactly one event per request id to finish.
                         reportCount--;
                         var sender = (RunReportDescriptor) p.Sender;
@@ -95,8 +95,8 @@ namespace ReportService.ReportTools.Queues
                 {
                     LoggingFunctions.LogException($"Can not send email: Batch Id:{reportDescriptorEmailBatch.BatchId}");
 
-                    foreach (var i in failedRunReportDescriptors)
-                        LoggingFunctions.LogException($"RequestId:{i.RunReportDescriptor.RequestId}: {i.ErrorMessage}");
+                    foreach (var failed in failedRunReportDescriptors)
+                        LoggingFunctions.LogException($"RequestId:{failed.RunReportDescriptor.RequestId}: {failed.ErrorMessage}");
                     
                     // Any single failed report cancels the email for the whole batch.
                     return Result.Failure<RunReportDescriptor[]>("Cannot send email");
