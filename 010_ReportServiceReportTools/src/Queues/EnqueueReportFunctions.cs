@@ -31,8 +31,8 @@ namespace ReportService.ReportTools.Queues
 
         public static void EnqueueRunReportDescriptors(this IEnumerable<RunReportDescriptor> descriptors)
         {
-            foreach (var ds in descriptors)
-                EnqueueReport(ds);
+            foreach (var descriptor in descriptors)
+                EnqueueReport(descriptor);
         }
         
         public static void EnqueueReport(this RunReportDescriptor descriptor)
