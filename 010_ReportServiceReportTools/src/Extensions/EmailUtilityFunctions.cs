@@ -55,8 +55,8 @@ namespace ReportService.ReportTools.Extensions
 		{
 			// Turns "#sales" into "#=sales" so the key/value parser returns "sales" as the value.
 			emailAddress = "#" + "=" + emailAddress.Substring(1);
-			var (_, item2) = emailAddress.GetKeyValuePair();
-			return item2.Trim();
+			var (_, listName) = emailAddress.GetKeyValuePair();
+			return listName.Trim();
 		}
 
 		public static SmtpServer GetSmtpServerSettings(this SmtpServerDescriptor smtpServer)
