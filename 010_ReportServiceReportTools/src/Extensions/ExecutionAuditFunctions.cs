@@ -9,7 +9,7 @@ using ReportService.ReportTools.SendTextMessage;
 namespace ReportService.ReportTools.Extensions
 {
     /// <summary>
-    /// Writes one audit row per finished report run or text message; queue events are filtered out
+    /// Writes one audit row per report or text message activity event; queue events are filtered out
     /// before logging.
     /// </summary>
     public static class ExecutionAuditFunctions
