@@ -76,8 +76,7 @@ namespace ReportService.ReportTools.Layout
 
 		static MemoryStream GetLayout(ReportDesignLayout reportDesignLayout)
 		{
-			var memoryStream = new MemoryStream(reportDesignLayout.Layout);			
-			return memoryStream;
+			return new MemoryStream(reportDesignLayout.Layout);
 		}		
 	}
 }

@@ -25,8 +25,7 @@ namespace ReportService.ReportTools.RunReport
 				// Not created here: the export would make an existing name unique and write beside it.
 				string tempFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-				var report = context.Report;
-				ReportSaveToFileFunctions.ExportReportToFile(report, tempFileName, fileOutputFormat);
+				ReportSaveToFileFunctions.ExportReportToFile(context.Report, tempFileName, fileOutputFormat);
 
 				EmailOutputDescriptor emailOutput = context.ReportDescriptor.EmailOutput;
 

@@ -47,7 +47,7 @@ namespace ReportService.ReportTools.RunReport
             // The user name is decrypted once and reused both as the login and to choose the
             // authentication mode.
             var decryptedUserName = QuavoNia.Core.Tools.PasswordEncryptor.DecryptString(connectionDescriptor.UserName);
-            var result = new MsSqlConnectionParameters(
+            return new MsSqlConnectionParameters(
                 connectionDescriptor.ServerName,
                 connectionDescriptor.DatabaseName,
                 decryptedUserName,
@@ -55,14 +55,11 @@ namespace ReportService.ReportTools.RunReport
                 decryptedUserName.IsNullOrWhiteSpace()
                     ? MsSqlAuthorizationType.Windows
                     : MsSqlAuthorizationType.SqlServer);
-
-            return result;
         }
         
         private static ReportSqlDataConnectionDescriptor LoadReportSqlDataConnectionDescriptor(int databaseConnectionId, LocalDbContext dbContext)
         {
-            var result = dbContext.ReportSqlDataConnectionDescriptors.FirstOrDefault(a => a.Id == databaseConnectionId);
-            return result;
+            return dbContext.ReportSqlDataConnectionDescriptors.FirstOrDefault(a => a.Id == databaseConnectionId);
         }
 
         private static ReportSqlDataConnectionDescriptor LoadReportSqlDataConnectionDescriptor(int databaseConnectionId)
