@@ -6,7 +6,7 @@ namespace QuavoNia.Core.DataAccess
     /// <summary>
     /// Turns raw DataRow values into typed values, treating null and DBNull as a default.
     /// </summary>
-    public static class ColumnValueFunctionsFunctions
+    public static class ColumnValueFunctions
     {
         public static bool RowContainsColumn(this DataRow dataRow, string columnName)
         {
