@@ -71,22 +71,22 @@ namespace QuavoNia.Core.AppConfiguration.BoolSwitch
         /// <summary>
         /// Get element by numeric subscript given an element
         /// </summary>
-        /// <param name="plugin"></param>
+        /// <param name="switchElement"></param>
         /// <returns></returns>
-        public int IndexOf(RadiusSwitchElement plugin)
+        public int IndexOf(RadiusSwitchElement switchElement)
         {
-            return BaseIndexOf(plugin);
+            return BaseIndexOf(switchElement);
         }
 
         /// <summary>
         /// Add a switch to the collection
         /// </summary>
-        /// <param name="plugin"></param>
-        public void Add(RadiusSwitchElement plugin)
+        /// <param name="switchElement"></param>
+        public void Add(RadiusSwitchElement switchElement)
         {
             // Adding a switch name already present goes through BaseAdd with throwIfExists false,
             // so the existing entry is replaced instead of an error.
-            BaseAdd(plugin);
+            BaseAdd(switchElement);
         }
 
         /// <summary>
@@ -103,14 +103,14 @@ namespace QuavoNia.Core.AppConfiguration.BoolSwitch
         /// <summary>
         /// Remove a given element
         /// </summary>
-        /// <param name="plugin"></param>
-        public void Remove(RadiusSwitchElement plugin)
+        /// <param name="switchElement"></param>
+        public void Remove(RadiusSwitchElement switchElement)
         {
             // Removes only when the element is actually in the collection; removal is then by its
             // switch name.
-            if (BaseIndexOf(plugin) >= 0)
+            if (BaseIndexOf(switchElement) >= 0)
             {
-                BaseRemove(plugin.SwitchName);
+                BaseRemove(switchElement.SwitchName);
             }
         }
 
