@@ -64,7 +64,7 @@ namespace QuavoNia.Core.AssemblyTools
         public static object InvokeStaticMethod(this Type classType, string methodName)
         {
             // A null parameter array and null signature select the parameterless overload.
-            return classType.InvokeMethod(null, methodName, null, (Type[])null);
+            return classType.InvokeMethod(null, methodName, null, null);
         }
 
         /// <summary>
