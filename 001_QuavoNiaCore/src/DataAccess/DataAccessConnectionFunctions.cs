@@ -165,8 +165,7 @@ namespace QuavoNia.Core.DataAccess
         /// </summary>
         public static bool IsTransientException(Exception exception)
         {
-            var isTransient = Regex.IsMatch(exception.Message, "(network-related)|(instance-specific)|(SQL Network Interfaces)|(time-out)|(timeout)|(deadlock)");    
-            return isTransient;
+            return Regex.IsMatch(exception.Message, "(network-related)|(instance-specific)|(SQL Network Interfaces)|(time-out)|(timeout)|(deadlock)");
         }
         
         public static void WrapInTransaction(this string connectionString, Action<DatabaseConnection> action, bool serializable = false, TransientExceptionHandlerContext transientExceptionHandlerContext = null)

@@ -37,10 +37,9 @@ public static class DataAccessExecFunctions
 
         public static object ExecScalar(this DatabaseConnection databaseConnection, DataAccessParameters dataAccessParameters)
         {
-            var result = databaseConnection
+            return databaseConnection
                 .CompileSqlCommand(dataAccessParameters)
                 .ExecuteScalar();
-            return result;
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace QuavoNia.Core.Email
 
         private static SmtpClient NewSmtpClient(SmtpServer smtpServer)
         {
-            var smtpClient = new SmtpClient
+            return new SmtpClient
                 {
                     Host = smtpServer.ServerName,
                     Port = smtpServer.ServerPort,
@@ -139,8 +139,6 @@ namespace QuavoNia.Core.Email
                     DeliveryMethod = SmtpDeliveryMethod.Network
                 }
                 .AddSmtpClientCredentials(smtpServer);
-
-            return smtpClient;
         }
 
         private static SmtpClient AddSmtpClientCredentials(this SmtpClient smtpClient, SmtpServer smtpServer)
