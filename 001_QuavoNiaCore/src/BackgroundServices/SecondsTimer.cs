@@ -36,14 +36,14 @@ namespace QuavoNia.Core.BackgroundServices
             {
                 // The timer is rescheduled only after the callback returns or throws, so the delay
                 // counts from the end of each run; a StopTimer during the run keeps it stopped.
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
 
                 _timerCallback();
             }
             finally
             {
                 lock (_timer)
-                    if (!_stopped) _timer.Change(_milliseconds, -1);
+                    if (!_stopped) _timer.Change(_milliseconds, Timeout.Infinite);
             }
         }
 
@@ -52,7 +52,7 @@ namespace QuavoNia.Core.BackgroundServices
             lock (_timer)
             {
                 _stopped = false;
-                _timer.Change(_milliseconds, -1);
+                _timer.Change(_milliseconds, Timeout.Infinite);
             }
         }
 
@@ -61,7 +61,7 @@ namespace QuavoNia.Core.BackgroundServices
             lock (_timer)
             {
                 _stopped = true;
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
     }
