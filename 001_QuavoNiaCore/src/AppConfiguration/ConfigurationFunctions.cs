@@ -9,7 +9,7 @@ namespace QuavoNia.Core.AppConfiguration
     public static class ConfigurationFunctions
     {
         /// <summary>
-        /// Load a key=value hash from a routeFile
+        /// Load a key=value hash from a file
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>

@@ -38,7 +38,7 @@ namespace QuavoNia.Core.AppSettings
         }
 
         /// <summary>
-        /// Get the value for a given app setting, repalcing the value with an integer if it exists
+        /// Get the values for a given app setting, replacing each value with an integer
         /// </summary>
         /// <param name="keyName"></param>
         /// <returns></returns>
