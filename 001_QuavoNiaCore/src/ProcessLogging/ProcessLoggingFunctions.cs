@@ -31,7 +31,7 @@ namespace QuavoNia.Core.ProcessLogging
 		    // The banner is written only when a title is set and the file does not exist yet, so
 		    // only before the first line.
 		    if (processLoggingSession.Title.IsNotNullOrWhiteSpace()
-		        && processLoggingSession.FileDescriptor.AbsolutFilename.FileNotExists())
+		        && processLoggingSession.FileDescriptor.AbsoluteFilename.FileNotExists())
 		    {
 			    AppentText(processLoggingSession, $"********************************************************************************");
 			    AppentText(processLoggingSession, $"Process log for: {processLoggingSession.Title}");			    
@@ -52,7 +52,7 @@ namespace QuavoNia.Core.ProcessLogging
 	    private static ProcessLoggingSession AppentText(
 	    	this ProcessLoggingSession processLoggingSession, string message)
 	    {
-		    $"{message}\r\n".AppendTextToFile(processLoggingSession.FileDescriptor.AbsolutFilename);
+		    $"{message}\r\n".AppendTextToFile(processLoggingSession.FileDescriptor.AbsoluteFilename);
 		    return processLoggingSession;
 	    }
 
