@@ -33,9 +33,9 @@ namespace QuavoNia.Core.ProcessLogging
 		    if (processLoggingSession.Title.IsNotNullOrWhiteSpace()
 		        && processLoggingSession.FileDescriptor.AbsoluteFilename.FileNotExists())
 		    {
-			    AppentText(processLoggingSession, $"********************************************************************************");
-			    AppentText(processLoggingSession, $"Process log for: {processLoggingSession.Title}");			    
-			    AppentText(processLoggingSession, $"********************************************************************************");
+			    AppendText(processLoggingSession, $"********************************************************************************");
+			    AppendText(processLoggingSession, $"Process log for: {processLoggingSession.Title}");			    
+			    AppendText(processLoggingSession, $"********************************************************************************");
 		    }
 
 		    var timestamp = includeTimestamp ? $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] " : "";
@@ -43,13 +43,13 @@ namespace QuavoNia.Core.ProcessLogging
 		    var fileTag = includeFileTag ? $"[{processLoggingSession.FileTag}] " : "";
 		    
 		    return 
-			    processLoggingSession.AppentText($"{timestamp}{fileTag}{message}");
+			    processLoggingSession.AppendText($"{timestamp}{fileTag}{message}");
 	    }
 
 	    /// <summary>
 	    /// Each line ends with CRLF regardless of platform.
 	    /// </summary>
-	    private static ProcessLoggingSession AppentText(
+	    private static ProcessLoggingSession AppendText(
 	    	this ProcessLoggingSession processLoggingSession, string message)
 	    {
 		    $"{message}\r\n".AppendTextToFile(processLoggingSession.FileDescriptor.AbsoluteFilename);
