@@ -24,8 +24,7 @@ namespace QuavoNia.Core.Logging
             {
                 IterExceptionMessages(ex, message => sb.AppendLine(message));
             }
-            var exceptionMessages = sb.ToString();
-            return exceptionMessages;
+            return sb.ToString();
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace QuavoNia.Core.ProcessLogging
 		    // millisecond.
 		    var sessionId = DateTime.Now;
 
-		    var loggingSession = new ProcessLoggingSession()
+		    return new ProcessLoggingSession()
 		    {
 			    Title = title,
 			    SessionId = sessionId,
@@ -21,8 +21,6 @@ namespace QuavoNia.Core.ProcessLogging
 			    FileDescriptor = FileDescriptor.NewEnsureFolderExists(
 				    pathName, $"{fileTag}-{sessionId:yyyy-MM-dd-HHmmssfff}.txt")
 		    };
-
-		    return loggingSession;
 	    }
 
 	    public static ProcessLoggingSession LogMessage(this ProcessLoggingSession processLoggingSession,
