@@ -9,8 +9,8 @@ namespace QuavoNia.Core.Tools
         private int _executionCount;
         private readonly int _maxExecutions;
         private TimeSpan _lastThrottled;
-        private readonly TimeSpan _throttlePeriodSeconds;
-        private readonly TimeSpan _windowSizeSeconds;
+        private readonly TimeSpan _throttlePeriod;
+        private readonly TimeSpan _windowSize;
 
         private bool MaxExecutionsExceeded => _executionCount >= _maxExecutions;
         // Taken modulo a day, so a window that spans midnight UTC does not give a negative time.
@@ -21,8 +21,8 @@ namespace QuavoNia.Core.Tools
             _executionCount = 0;
             _lastThrottled = TimeSpan.MinValue;
             _maxExecutions = maxExecutions;
-            _windowSizeSeconds = TimeSpan.FromSeconds(windowSizeSeconds);
-            _throttlePeriodSeconds = TimeSpan.FromSeconds(throttlePeriodSeconds);
+            _windowSize = TimeSpan.FromSeconds(windowSizeSeconds);
+            _throttlePeriod = TimeSpan.FromSeconds(throttlePeriodSeconds);
         }
 
         ///  <summary>
@@ -38,9 +38,9 @@ namespace QuavoNia.Core.Tools
             if (!MaxExecutionsExceeded)
                 return this;
 
-            var requireThrottle = SecondsSinceLastThrottle < _windowSizeSeconds.TotalSeconds;
+            var requireThrottle = SecondsSinceLastThrottle < _windowSize.TotalSeconds;
             if(requireThrottle)
-                TimeOutFunctions.WaitForTimeOut(_throttlePeriodSeconds, CancellationToken.None);
+                TimeOutFunctions.WaitForTimeOut(_throttlePeriod, CancellationToken.None);
 
             _executionCount = 0;
             _lastThrottled = ClockFunctions.TimeOfDayUtc();
